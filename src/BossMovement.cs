@@ -1,0 +1,206 @@
+using System;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+
+namespace Aether
+{
+    /// <summary>
+    /// Moves its owner toward a target with an ease-in/ease-out speed profile by adding forces to
+    /// Physics over a set number of frames.
+    /// </summary>
+    public class BossMovement:Components.Component
+    {
+        Vector3 _endPos, _startPos, _direction;
+        float _easeInEaseOut, _curTime, _totalTime, _speed, _distance;
+        bool _changeMovement;
+
+        public BossMovement()
+            : base(Components.CmpType.BOSS_MOVEMENT)
+        {
+        }
+
+        /// <summary>
+        /// Relative move. A zero direction normalizes to NaN. frames = 0 makes the speed infinite.
+        /// </summary>
+        public  void ChangeMovement(Vector3 direction, float distance, float easeInEaseOut, float frames)
+        {
+            _changeMovement = true;
+            _easeInEaseOut = easeInEaseOut;
+            _totalTime = frames;
+            _curTime = 0;
+            _startPos = Owner.Position;
+            _direction = direction;
+            _distance = distance;
+            _direction.Normalize();
+            _speed = _distance / _totalTime;
+
+            //Ending Destination
+            _endPos = Owner.Position + _direction * distance;
+            // Boss movement stays on the Z = 0 plane.
+            _endPos.Z = 0;
+
+            if (_endPos == Owner.Position)
+            {
+                _changeMovement = false;
+            }
+
+
+        }
+
+        /// <summary>
+        /// A value of 0.5 and 0.5 would position the boss in the middle of the screen
+        /// </summary>
+        /// <param name="xPos"></param>
+        /// <param name="yPos"></param>
+        /// <param name="easeInEaseOut"></param>
+        public void ChangeMovement(float xPos, float yPos, float easeInEaseOut, float frames)
+        {
+            _changeMovement = true;
+            _easeInEaseOut = easeInEaseOut;
+            _totalTime = frames;
+            _curTime = 0;
+            _startPos = Owner.Position;
+            // Screen fractions become pixels. For example, 0.5, 0.25 on an 800x600 viewport gives
+            // pixel 400, 150.
+            _endPos = new Vector3((float)(xPos * Game.Graphics.GraphicsDevice.Viewport.Width), (float)(yPos * Game.Graphics.GraphicsDevice.Viewport.Height), 0);
+            Matrix proj = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), Game._miniViewport.AspectRatio, 1.0f, 100000.0f);
+
+            Components.CameraJitter camJitter = Game.GameState.Player.GetComponent(Components.CmpType.CAMERA_JITTER) as Components.CameraJitter;
+            // During a camera shake, the target is unprojected with the resting view so the shake
+            // offset does not move the destination.
+            if (camJitter != null && camJitter._isJittering == true)
+            {
+                _endPos = Game.Graphics.GraphicsDevice.Viewport.Unproject(_endPos, proj, Matrix.CreateLookAt(camJitter._originalPosition, camJitter._originalAt, Game.GameState.Camera.Up), Matrix.Identity);
+            }
+            else
+            {
+                _endPos = Game.Graphics.GraphicsDevice.Viewport.Unproject(_endPos, proj, Game.GameState.Camera.View, Matrix.Identity);
+            }
+            
+
+
+            //The value at X and Y determines how far the vector will be projected into the screen
+            _endPos *= _endPos.Z;
+            _endPos.Z = 0;
+
+            if (_endPos == Owner.Position)
+            {
+                _changeMovement = false;
+            }
+
+            _direction = _endPos - _startPos;
+            _distance = _direction.Length();
+            _direction.Normalize();
+            _speed = _distance / _totalTime;
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            if (_changeMovement)
+            {
+                // _curTime runs from 0 to 1 in steps of 1/_totalTime.
+                if (_curTime <= 1)
+                {
+                    float xDirection;
+                    //endian index
+                    float a = _easeInEaseOut;
+
+                    //endian index2
+                    float a1 = 1 - a;
+
+                    //Normalizing the speed
+                    float aa;
+
+                    // a is the fraction of the move spent speeding up and slowing down. aa scales
+                    // the peak speed; when a is 0 there is no ramp and aa is 1.
+                    if (a == 0)
+                    {
+                        aa = 1;
+                    }
+                    else
+                    {
+                        aa = 2 / ((1 - a) + a1);
+                    }
+
+                    // acceleration zone
+                    if (_curTime <= a)
+                    {
+                        if (a > 0)
+                        {
+                            // Speed ramps up linearly to aa * _speed by the time _curTime reaches
+                            // a.
+                            xDirection = aa * _speed * _curTime / a;
+                        }
+                        else
+                        {
+                            xDirection = 1;
+                        }
+                    }
+
+                    // deceleration zone
+                    else if (_curTime >= a1)
+                    {
+                        // Speed falls linearly to zero as _curTime goes from a1 to 1.
+                        xDirection = aa * _speed * (1 - _curTime) / (1 - a1);
+                    }
+
+                    //constant speed zone
+                    else
+                    {
+                        xDirection = aa * _speed;
+                    }
+                    Owner.Physics.AddForce(_direction * xDirection);
+                    _curTime += 1 / _totalTime;
+                }
+                else
+                {
+                    _changeMovement = false;
+                }
+                
+                // Moves of one frame or less jump straight to the end position.
+                if (_totalTime <= 1)
+                {
+                    Owner.Position = _endPos;
+                }
+
+                // This only snaps once _curTime reaches _totalTime, which for moves longer than
+                // one frame happens after the easing has already stopped, so the end point comes
+                // from the physics alone.
+                if (_curTime / _totalTime >= 1)
+                {
+                    Owner.Position = _endPos;
+                }
+            }
+        }
+
+        public override void Clone(Components.Component comp)
+        {
+            BossMovement bossMovement = comp as BossMovement;
+            _endPos = bossMovement._endPos;
+            _startPos = bossMovement._startPos;
+            _direction = bossMovement._direction;
+            _easeInEaseOut = bossMovement._easeInEaseOut;
+            _curTime = bossMovement._curTime;
+            _totalTime = bossMovement._totalTime;
+            _speed = bossMovement._speed;
+            _distance = bossMovement._distance;
+            _changeMovement = bossMovement._changeMovement;
+        }
+
+        public override void Recycle()
+        {
+            base.Recycle();
+            _speed = 0;
+            _distance = 0;
+            _direction = Vector3.Zero;
+            _startPos = Vector3.Zero;
+            _endPos = Vector3.Zero;
+            _totalTime = 0;
+            _easeInEaseOut = 0;
+            _curTime = 0;
+            _totalTime = 0;
+            _changeMovement = false;
+        }
+    }
+}

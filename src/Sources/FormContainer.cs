@@ -1,0 +1,736 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace Aether.Sources;
+
+public class FormContainer : Form
+{
+	private readonly string _appName;
+
+	private readonly UpdateService _updater;
+
+	private readonly Panel _contentArea;
+
+	private readonly Panel _centerHost;
+
+	private readonly Label _sidebarUserLabel;
+
+	/// <summary>
+	/// One selector per nav button, kept in the order they were added. The index that AddNavItem
+	/// returns is a position in this list, and SelectNav relies on that.
+	/// </summary>
+	private readonly List<Action<bool>> _navSelectors = new();
+
+	public FormContainer(string appName = "Browser")
+	{
+		_appName = appName;
+		_updater = new UpdateService("https://example.com/version.json");
+		Text = _appName + " - 設定";
+		base.Size = new Size(1280, 780);
+		MinimumSize = new Size(960, 620);
+		base.StartPosition = FormStartPosition.CenterScreen;
+		BackColor = Container.BgWindow;
+		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		{
+			Dock = DockStyle.Left,
+			Width = 264,
+			FlowDirection = FlowDirection.TopDown,
+			WrapContents = false,
+			Padding = new Padding(6, 10, 6, 12),
+			BackColor = Container.BgWindow
+		};
+		Image image = Container.LoadSvgIcon("back.svg", 14, Container.TextPrimary);
+
+		Button button = new Button
+		{
+			Text = ((image != null) ? "     設定" : "←   設定"),
+			Image = image,
+			ImageAlign = ContentAlignment.MiddleLeft,
+			Padding = new Padding(8, 0, 0, 0),
+			Width = 120,
+			Height = 30,
+			FlatStyle = FlatStyle.Flat,
+			BackColor = Color.Transparent,
+			ForeColor = Container.TextPrimary,
+			TextAlign = ContentAlignment.MiddleLeft,
+			Font = new Font("Yu Gothic UI", 8.5f),
+			Margin = new Padding(8, 0, 8, 12),
+			Cursor = Cursors.Hand
+		};
+		button.FlatAppearance.BorderSize = 0;
+		button.FlatAppearance.MouseOverBackColor = Container.BgHover;
+		ApplyRoundedHover(button, 10, 1.04f);
+		flowLayoutPanel.Controls.Add(button);
+		LocalAccount localAccount = AuthLoader.Load();
+		Panel panel = new Panel
+		{
+			Width = 248,
+			Height = 54,
+			Margin = new Padding(8, 0, 8, 12),
+			Cursor = Cursors.Hand
+		};
+		Panel panel2 = Container.CreateRoundAvatar(44);
+		panel2.Location = new Point(4, 5);
+		_sidebarUserLabel = new Label
+		{
+			Text = localAccount.Username + "\nローカル アカウント",
+			Font = new Font("Yu Gothic UI", 8.5f, FontStyle.Regular),
+			ForeColor = Container.TextSecondary,
+			AutoSize = true,
+			Location = new Point(56, 10)
+		};
+		panel.Controls.Add(panel2);
+		panel.Controls.Add(_sidebarUserLabel);
+		flowLayoutPanel.Controls.Add(panel);
+		Panel panel3 = new Panel
+		{
+			Width = 240,
+			Height = 34,
+			BackColor = Container.BgSearch,
+			Margin = new Padding(10, 0, 10, 12)
+		};
+		Panel searchWrap = panel3;
+		panel3.Paint += delegate(object? s, PaintEventArgs e)
+		{
+			e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
+			using GraphicsPath path = CreateRoundPath(new Rectangle(0, 0, searchWrap.Width - 1, searchWrap.Height - 1), 16);
+			using Pen pen = new Pen(Container.BorderCard);
+			e.Graphics.DrawPath(pen, path);
+		};
+		TextBox textBox = new TextBox
+		{
+			PlaceholderText = "設定の検索",
+			BorderStyle = BorderStyle.None,
+			Width = 200,
+			Location = new Point(12, 9),
+			BackColor = Container.BgSearch,
+			ForeColor = Container.TextPrimary,
+			Font = new Font("Yu Gothic UI", 9f)
+		};
+		PictureBox pictureBox = new PictureBox
+		{
+			Size = new Size(16, 16),
+			SizeMode = PictureBoxSizeMode.Zoom,
+			Image = Container.LoadSvgIcon("search.svg", 16, Container.TextSecondary),
+			Location = new Point(216, 9)
+		};
+		searchWrap.Controls.Add(textBox);
+		searchWrap.Controls.Add(pictureBox);
+		ApplyRoundedHover(searchWrap, 16, 1.02f);
+		flowLayoutPanel.Controls.Add(searchWrap);
+		AddNavItem(flowLayoutPanel, "System.svg", "システム", delegate
+		{
+			ShowSimpleSection("システム", "System.svg", $"OS: {Environment.OSVersion}\n{_appName} バージョン: {"1.0.0"}");
+		});
+		AddNavItem(flowLayoutPanel, "network.svg", "ネットワークとインターネット", delegate
+		{
+			ShowSimpleSection("ネットワークとインターネット", "network.svg", "プロキシ、DNS、セキュリティで保護された接続");
+		});
+		AddNavItem(flowLayoutPanel, "kojinyousettings.svg", "個人用設定", delegate
+		{
+			ShowSimpleSection("個人用設定", "kojinyousettings.svg", "テーマ、新しいタブのレイアウト、アクセント カラー");
+		});
+		AddNavItem(flowLayoutPanel, "apps.svg", "アプリ", delegate
+		{
+			ShowSimpleSection("アプリ", "apps.svg", "既定のブラウザー設定と拡張機能");
+		});
+		int accountIndex = AddNavItem(flowLayoutPanel, "account.svg", "アカウント", delegate
+		{
+			ShowAccountView();
+		});
+		AddNavItem(flowLayoutPanel, "clockandlanguage.svg", "時刻と言語", delegate
+		{
+			ShowSimpleSection("時刻と言語", "clockandlanguage.svg", "表示言語、スペル チェック、翻訳設定");
+		});
+		AddNavItem(flowLayoutPanel, "games.svg", "ゲーム", delegate
+		{
+			ShowSimpleSection("ゲーム", "games.svg", "リソース セーバーとゲーム パフォーマンス最適化");
+		});
+		AddNavItem(flowLayoutPanel, "Privacy.svg", "プライバシーとセキュリティ", delegate
+		{
+			ShowSimpleSection("プライバシーとセキュリティ", "Privacy.svg", "トラッキング防止、Cookie、サイトごとのアクセス許可");
+		});
+		int updateIndex = AddNavItem(flowLayoutPanel, "update.svg", _appName + " Update", delegate
+		{
+			ShowUpdateView();
+		});
+		// The back button and the profile panel also move the sidebar highlight, so it stays in
+		// step with the page being shown.
+		button.Click += delegate
+		{
+			SelectNav(updateIndex);
+			ShowUpdateView();
+		};
+		panel.Click += delegate
+		{
+			SelectNav(accountIndex);
+			ShowAccountView();
+		};
+		_contentArea = new Panel
+		{
+			Dock = DockStyle.Fill,
+			AutoScroll = true,
+			BackColor = Container.BgWindow
+		};
+		_centerHost = new Panel
+		{
+			Width = 820,
+			AutoSize = true,
+			Padding = new Padding(10, 28, 10, 40),
+			BackColor = Container.BgWindow
+		};
+		_contentArea.Controls.Add(_centerHost);
+		_contentArea.Resize += delegate
+		{
+			CenterContentHost();
+		};
+		// Docking runs from the last-added control back to the first. The sidebar is added last,
+		// so it claims its left strip first, and the Fill panel then takes only what is left.
+		// Swapping these two lines would put the content under the sidebar.
+		base.Controls.Add(_contentArea);
+		base.Controls.Add(flowLayoutPanel);
+		SelectNav(updateIndex);
+		ShowUpdateView();
+		CenterContentHost();
+	}
+
+	private void CenterContentHost()
+	{
+		// Centres the page but never closer than 32 px to the left edge. A 1000 px area with the
+		// 820 px host gives x = 90. A 860 px area gives 20, which is raised to 32.
+		int x = Math.Max(32, (_contentArea.ClientSize.Width - _centerHost.Width) / 2);
+		_centerHost.Location = new Point(x, 0);
+	}
+
+	private int AddNavItem(FlowLayoutPanel sidebar, string svgFileName, string label, Action onOpen)
+	{
+		// The index is taken before the selector is added, so it equals the selector's position.
+		// The click closure captures this copy, not the changing Count.
+		int num = _navSelectors.Count;
+		Button btn = Container.CreateNavButton(svgFileName, label, delegate
+		{
+			SelectNav(num);
+			onOpen();
+		}, out var selector);
+		_navSelectors.Add(selector);
+		ApplyRoundedHover(btn);
+		sidebar.Controls.Add(btn);
+		return num;
+	}
+
+	private void SelectNav(int activeIndex)
+	{
+		for (int i = 0; i < _navSelectors.Count; i++)
+		{
+			_navSelectors[i](i == activeIndex);
+		}
+	}
+
+	private void ShowUpdateView()
+	{
+		// Every page is rebuilt from scratch. Nothing from the previous page survives Clear.
+		_centerHost.Controls.Clear();
+		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		{
+			Width = 800,
+			AutoSize = true,
+			FlowDirection = FlowDirection.TopDown,
+			WrapContents = false
+		};
+		flowLayoutPanel.Controls.Add(new Label
+		{
+			Text = _appName + " Update",
+			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
+			ForeColor = Container.TextPrimary,
+			AutoSize = true,
+			Margin = new Padding(0, 0, 0, 26)
+		});
+		Panel panel = new Panel
+		{
+			Width = 800,
+			Height = 76,
+			Margin = new Padding(0, 0, 0, 22)
+		};
+		PictureBox statusIcon = new PictureBox
+		{
+			Size = new Size(46, 46),
+			SizeMode = PictureBoxSizeMode.Zoom,
+			Image = Container.LoadSvgIcon("update.svg", 46, Container.AccentBlue),
+			Location = new Point(4, 12)
+		};
+		Label statusTitle = new Label
+		{
+			Text = "最新の状態です",
+			Font = new Font("Yu Gothic UI", 10.5f, FontStyle.Bold),
+			ForeColor = Container.TextPrimary,
+			AutoSize = true,
+			Location = new Point(66, 12)
+		};
+		Label statusSub = new Label
+		{
+			Text = $"最終チェック日時: 今日、{DateTime.Now:HH:mm}",
+			Font = new Font("Yu Gothic UI", 8.5f),
+			ForeColor = Container.TextSecondary,
+			AutoSize = true,
+			Location = new Point(66, 38)
+		};
+		// These are declared as null first so the closures below can refer to controls that are
+		// created later. applyPauseState does nothing until actionBtn exists.
+		Button actionBtn = null;
+		ComboBox pauseCombo = null;
+		Action<bool, string> applyPauseState = delegate(bool paused, string untilText)
+		{
+			if (actionBtn != null)
+			{
+				if (paused)
+				{
+					statusIcon.Image = Container.LoadSvgIcon("update-disabled.svg", 46, Container.TextSecondary);
+					statusTitle.Text = "更新プログラムは " + untilText + " まで一時停止しています";
+					statusSub.Text = "一時停止中は新しい更新プログラムを確認またはインストールしません。";
+					actionBtn.Visible = true;
+					actionBtn.Enabled = true;
+					actionBtn.Text = "更新の再開";
+				}
+				else
+				{
+					statusIcon.Image = Container.LoadSvgIcon("update.svg", 46, Container.AccentBlue);
+					statusTitle.Text = "最新の状態です";
+					statusSub.Text = $"最終チェック日時: 今日、{DateTime.Now:HH:mm}";
+					actionBtn.Visible = true;
+					actionBtn.Enabled = true;
+					actionBtn.Text = "更新プログラムのチェック";
+				}
+			}
+		};
+		actionBtn = Container.CreatePrimaryButton("更新プログラムのチェック", async delegate(object? s, EventArgs e)
+		{
+			Button obj = (Button)s;
+			// The button's text doubles as its state. These strings must match the ones set in
+			// applyPauseState exactly, or a resume click is treated as a check.
+			if (obj.Text == "更新の再開")
+			{
+				if (pauseCombo != null && pauseCombo.Items.Count > 0)
+				{
+					// Selecting the last item ("停止しない") raises SelectedIndexChanged, which already
+					// clears the pause. The explicit call below still resets the view if the combo
+					// is missing.
+					pauseCombo.SelectedIndex = pauseCombo.Items.Count - 1;
+				}
+				applyPauseState(arg1: false, null);
+			}
+			else
+			{
+				// The button is hidden while a check runs so it cannot start a second one.
+				obj.Visible = false;
+				statusTitle.Text = "更新プログラムを確認しています...";
+				statusSub.Text = "";
+				// The check starts before the delay, so both run at the same time. The "checking"
+				// text stays up for at least 1.4 s, and the total wait is the longer of 1.4 s and
+				// the check itself.
+				Task<(bool HasUpdate, UpdateManifest Manifest)> checkTask = _updater.CheckForUpdatesAsync();
+				await Task.Delay(1400);
+				(bool HasUpdate, UpdateManifest Manifest) result = await checkTask;
+				// A missing manifest is treated the same as having no update.
+				if (result.HasUpdate && result.Manifest != null)
+				{
+					statusTitle.Text = "新しいバージョン (" + result.Manifest.version + ") が利用可能です";
+					statusSub.Text = result.Manifest.notes;
+					obj.Text = "今すぐダウンロードして更新";
+					obj.Visible = true;
+					obj.Enabled = true;
+				}
+				else
+				{
+					statusTitle.Text = "最新の状態です";
+					statusSub.Text = $"最終チェック日時: 今日、{DateTime.Now:HH:mm}";
+					obj.Text = "更新プログラムのチェック";
+					obj.Visible = true;
+					obj.Enabled = true;
+				}
+			}
+		}, 175);
+		actionBtn.Location = new Point(625, 18);
+		ApplyRoundedHover(actionBtn, 16, 1.05f);
+		panel.Controls.Add(statusIcon);
+		panel.Controls.Add(statusTitle);
+		panel.Controls.Add(statusSub);
+		panel.Controls.Add(actionBtn);
+		flowLayoutPanel.Controls.Add(panel);
+		flowLayoutPanel.Controls.Add(new Label
+		{
+			Text = "その他のオプション",
+			Font = new Font("Yu Gothic UI", 10f, FontStyle.Bold),
+			ForeColor = Container.TextPrimary,
+			AutoSize = true,
+			Margin = new Padding(0, 0, 0, 10)
+		});
+		Panel toggle = Container.CreatePillToggle(isOn: true);
+		Panel control = Container.CreateSettingCard("利用可能になったらすぐに最新の更新プログラムを入手する", "セキュリティ以外の最新の更新プログラム、修正、機能強化がロールアウトされたら、いち早く入手しましょう。", toggle, 800, 68, "update.svg");
+		ApplyRoundedHover(control, 14, 1.015f);
+		flowLayoutPanel.Controls.Add(control);
+		pauseCombo = new ComboBox
+		{
+			Width = 155,
+			DropDownStyle = ComboBoxStyle.DropDownList,
+			Font = new Font("Yu Gothic UI", 8.5f),
+			BackColor = Container.BgCard
+		};
+		pauseCombo.Items.AddRange(["1 週間一時停止する", "2 週間一時停止する", "3 週間一時停止する", "停止しない"]);
+		// The default is set before the handler is attached, so building the page does not put it
+		// in a paused state.
+		pauseCombo.SelectedIndex = 3;
+		pauseCombo.SelectedIndexChanged += delegate
+		{
+			// Indexes 0, 1 and 2 pause for 7, 14 and 21 days from now, shown as yyyy/MM/dd. Any
+			// other index, including the last item, resumes updates.
+			if (pauseCombo.SelectedIndex == 0)
+			{
+				applyPauseState(arg1: true, DateTime.Now.AddDays(7.0).ToString("yyyy/MM/dd"));
+			}
+			else if (pauseCombo.SelectedIndex == 1)
+			{
+				applyPauseState(arg1: true, DateTime.Now.AddDays(14.0).ToString("yyyy/MM/dd"));
+			}
+			else if (pauseCombo.SelectedIndex == 2)
+			{
+				applyPauseState(arg1: true, DateTime.Now.AddDays(21.0).ToString("yyyy/MM/dd"));
+			}
+			else
+			{
+				applyPauseState(arg1: false, null);
+			}
+		};
+		Panel control2 = Container.CreateSettingCard("更新の一時停止", "", pauseCombo, 800, 54, "update-disabled.svg");
+		ApplyRoundedHover(control2, 14, 1.015f);
+		flowLayoutPanel.Controls.Add(control2);
+		Label label = new Label
+		{
+			Text = ">",
+			ForeColor = Container.TextSecondary,
+			AutoSize = true,
+			Cursor = Cursors.Hand
+		};
+		Panel control3 = Container.CreateSettingCard("更新の履歴", "", label, 800, 52, "clockandlanguage.svg");
+		control3.Cursor = Cursors.Hand;
+		// The label takes its own clicks, so the card and the arrow both need the handler.
+		control3.Click += delegate
+		{
+			ShowUpdateHistoryView();
+		};
+		label.Click += delegate
+		{
+			ShowUpdateHistoryView();
+		};
+		ApplyRoundedHover(control3, 14, 1.015f);
+		flowLayoutPanel.Controls.Add(control3);
+		Panel control4 = Container.CreateSettingCard("詳細オプション", "配信の最適化、オプションの更新プログラム、その他の更新設定", new Label
+		{
+			Text = ">",
+			ForeColor = Container.TextSecondary,
+			AutoSize = true
+		}, 800, 68, "System.svg");
+		ApplyRoundedHover(control4, 14, 1.015f);
+		flowLayoutPanel.Controls.Add(control4);
+		_centerHost.Controls.Add(flowLayoutPanel);
+		CenterContentHost();
+	}
+
+	private void ShowUpdateHistoryView()
+	{
+		_centerHost.Controls.Clear();
+		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		{
+			Width = 800,
+			AutoSize = true,
+			FlowDirection = FlowDirection.TopDown,
+			WrapContents = false
+		};
+		Button button = new Button
+		{
+			Text = "← " + _appName + " Update に戻る",
+			AutoSize = true,
+			FlatStyle = FlatStyle.Flat,
+			ForeColor = Container.AccentBlue,
+			BackColor = Color.Transparent,
+			Cursor = Cursors.Hand,
+			Margin = new Padding(0, 0, 0, 8)
+		};
+		button.FlatAppearance.BorderSize = 0;
+		button.Click += delegate
+		{
+			ShowUpdateView();
+		};
+		ApplyRoundedHover(button, 10, 1.04f);
+		flowLayoutPanel.Controls.Add(button);
+		flowLayoutPanel.Controls.Add(new Label
+		{
+			Text = _appName + " Update > 更新の履歴",
+			Font = new Font("Yu Gothic UI", 20f, FontStyle.Bold),
+			ForeColor = Container.TextPrimary,
+			AutoSize = true,
+			Margin = new Padding(0, 0, 0, 20)
+		});
+		Panel control = Container.CreateSettingCard("バージョン 1.0.0 初期リリース", "ローカルアカウント認証と自動アップデート基盤を搭載", new Label
+		{
+			Text = "インストール済み",
+			ForeColor = Container.TextSecondary,
+			AutoSize = true
+		}, 800, 68, "update.svg");
+		ApplyRoundedHover(control, 14, 1.015f);
+		flowLayoutPanel.Controls.Add(control);
+		_centerHost.Controls.Add(flowLayoutPanel);
+		CenterContentHost();
+	}
+
+	private void ShowAccountView()
+	{
+		_centerHost.Controls.Clear();
+		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		{
+			Width = 800,
+			AutoSize = true,
+			FlowDirection = FlowDirection.TopDown,
+			WrapContents = false
+		};
+		flowLayoutPanel.Controls.Add(new Label
+		{
+			Text = "アカウント",
+			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
+			ForeColor = Container.TextPrimary,
+			AutoSize = true,
+			Margin = new Padding(0, 0, 0, 20)
+		});
+		// The account is reloaded every time the page opens, so it shows what was last saved.
+		LocalAccount localAccount = AuthLoader.Load();
+		Panel panel = new Panel
+		{
+			Width = 800,
+			Height = 88,
+			Margin = new Padding(0, 0, 0, 18)
+		};
+		Panel panel2 = Container.CreateRoundAvatar(76);
+		panel2.Location = new Point(4, 6);
+		Label lblHeroName = new Label
+		{
+			Text = localAccount.Username,
+			Font = new Font("Yu Gothic UI", 12f, FontStyle.Bold),
+			ForeColor = Container.TextPrimary,
+			AutoSize = true,
+			Location = new Point(96, 14)
+		};
+		Label label = new Label
+		{
+			Text = "ローカル アカウント\n管理者",
+			Font = new Font("Yu Gothic UI", 8.5f),
+			ForeColor = Container.TextSecondary,
+			AutoSize = true,
+			Location = new Point(96, 40)
+		};
+		panel.Controls.Add(panel2);
+		panel.Controls.Add(lblHeroName);
+		panel.Controls.Add(label);
+		flowLayoutPanel.Controls.Add(panel);
+		TextBox textBox = new TextBox
+		{
+			Text = localAccount.Username,
+			Width = 240,
+			Font = new Font("Yu Gothic UI", 9.5f)
+		};
+		TextBox passTxt = new TextBox
+		{
+			PlaceholderText = "新しいパスワード",
+			UseSystemPasswordChar = true,
+			Width = 240,
+			Font = new Font("Yu Gothic UI", 9.5f)
+		};
+		Panel control = Container.CreateSettingCard("ユーザーの情報 (Username)", "ローカルアカウントの表示名を変更します", textBox, 800, 68, "account.svg");
+		ApplyRoundedHover(control, 14, 1.015f);
+		flowLayoutPanel.Controls.Add(control);
+		Panel control2 = Container.CreateSettingCard("サインイン オプション (Password)", "パスワードはSHA-256でハッシュ化してローカルに保存されます", passTxt, 800, 68, "Privacy.svg");
+		ApplyRoundedHover(control2, 14, 1.015f);
+		flowLayoutPanel.Controls.Add(control2);
+		Button button = Container.CreatePrimaryButton("アカウント情報を保存", delegate
+		{
+			// Both labels are updated only after Save returns. The sidebar text must keep the same
+			// two-line format the constructor uses.
+			AuthLoader.Save(textBox.Text, passTxt.Text);
+			lblHeroName.Text = textBox.Text;
+			_sidebarUserLabel.Text = textBox.Text + "\nローカル アカウント";
+			MessageBox.Show("ローカルアカウントを保存しました。", _appName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+		}, 185);
+		button.Margin = new Padding(0, 14, 0, 0);
+		ApplyRoundedHover(button, 16, 1.05f);
+		flowLayoutPanel.Controls.Add(button);
+		_centerHost.Controls.Add(flowLayoutPanel);
+		CenterContentHost();
+	}
+
+	private void ShowSimpleSection(string title, string svgFileName, string detail)
+	{
+		_centerHost.Controls.Clear();
+		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		{
+			Width = 800,
+			AutoSize = true,
+			FlowDirection = FlowDirection.TopDown,
+			WrapContents = false
+		};
+		flowLayoutPanel.Controls.Add(new Label
+		{
+			Text = title,
+			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
+			ForeColor = Container.TextPrimary,
+			AutoSize = true,
+			Margin = new Padding(0, 0, 0, 22)
+		});
+		Panel control = Container.CreateSettingCard(title, detail, null, 800, 68, svgFileName);
+		ApplyRoundedHover(control, 14, 1.015f);
+		flowLayoutPanel.Controls.Add(control);
+		_centerHost.Controls.Add(flowLayoutPanel);
+		CenterContentHost();
+	}
+
+	private static GraphicsPath CreateRoundPath(Rectangle rect, int radius)
+	{
+		GraphicsPath graphicsPath = new GraphicsPath();
+		// Arc diameter is twice the radius, never below 2. For example, radius 16 gives 32 px
+		// corner arcs.
+		int num = Math.Max(2, radius * 2);
+		graphicsPath.AddArc(rect.X, rect.Y, num, num, 180f, 90f);
+		graphicsPath.AddArc(rect.Right - num, rect.Y, num, num, 270f, 90f);
+		graphicsPath.AddArc(rect.Right - num, rect.Bottom - num, num, num, 0f, 90f);
+		graphicsPath.AddArc(rect.X, rect.Bottom - num, num, num, 90f, 90f);
+		graphicsPath.CloseFigure();
+		return graphicsPath;
+	}
+
+	private static Icon LoadAppIcon()
+	{
+		string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sources", "ico", "aether.ico");
+		if (File.Exists(path))
+		{
+			return new Icon(path);
+		}
+		string fullPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "sources", "ico", "aether.ico"));
+		if (File.Exists(fullPath))
+		{
+			return new Icon(fullPath);
+		}
+		return null;
+	}
+
+	private void ApplyRoundedHover(Control ctrl, int radius = 12, float hoverScale = 1.03f, Color? glowColor = null)
+	{
+		// The unscaled size is captured in the closure and refreshed by SizeChanged, so the
+		// scaling always starts from the control's real size.
+		Rectangle baseBounds = new Rectangle(0, 0, ctrl.Width, ctrl.Height);
+		float scale = 1f;
+		float targetScale = 1f;
+		bool hovered = false;
+		Color accent = glowColor ?? Color.FromArgb(138, 180, 248);
+        if (ctrl is Button button)
+        {
+            // Making the hover and pressed colours equal to the back colour stops the system
+            // highlight. The drawn outline becomes the only hover feedback.
+            button.FlatStyle = FlatStyle.Flat;
+            button.UseVisualStyleBackColor = false;
+            button.FlatAppearance.BorderSize = 0;
+            button.FlatAppearance.MouseOverBackColor = button.BackColor;
+            button.FlatAppearance.MouseDownBackColor = button.BackColor;
+        }
+
+        // Each control gets its own 15 ms timer. It runs only while the scale is moving toward its
+        // target.
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer
+        {
+            Interval = 15
+        };
+        timer.Tick += delegate
+        {
+			// Each tick closes 35% of the remaining gap, then snaps to the target and stops once
+			// the gap is within 0.005. Going from 1 to 1.04 takes 5 ticks, about 75 ms.
+			float num = targetScale - scale;
+			if (Math.Abs(num) > 0.005f)
+			{
+				scale += num * 0.35f;
+				UpdateShape();
+				ctrl.Invalidate();
+			}
+			else
+			{
+				scale = targetScale;
+				UpdateShape();
+				ctrl.Invalidate();
+				timer.Stop();
+			}
+		};
+		ctrl.SizeChanged += delegate
+		{
+			baseBounds = new Rectangle(0, 0, ctrl.Width, ctrl.Height);
+			UpdateShape();
+		};
+		// Applies the rounded clip right away, before any hover happens.
+		UpdateShape();
+		ctrl.MouseEnter += delegate
+		{
+			hovered = true;
+			targetScale = hoverScale;
+			timer.Start();
+			ctrl.Invalidate();
+		};
+		ctrl.MouseLeave += delegate
+		{
+			hovered = false;
+			targetScale = 1f;
+			timer.Start();
+			ctrl.Invalidate();
+		};
+		ctrl.Paint += delegate(object? _, PaintEventArgs e)
+		{
+			if (hovered)
+			{
+				e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
+				// The scaled outline is centred on the control. It is inset by 1 px and shrunk by
+				// 3 so the 2 px pen stays inside the clipping region.
+				int width = Math.Max(4, (int)Math.Round(baseBounds.Width * scale));
+				int height = Math.Max(4, (int)Math.Round(baseBounds.Height * scale));
+				int x = (baseBounds.Width - width) / 2;
+				int y = (baseBounds.Height - height) / 2;
+				using (GraphicsPath graphicsPath = CreateRoundPath(new Rectangle(x + 1, y + 1, Math.Max(1, width - 3), Math.Max(1, height - 3)), Math.Max(4, (int)Math.Round(radius * scale))))
+				{
+					using Pen pen = new Pen(accent, 2f);
+					e.Graphics.DrawPath(pen, graphicsPath);
+				}
+			}
+		};
+        return;
+        void UpdateShape()
+        {
+	        // Controls that have not been laid out yet can report zero size. Building a path for
+	        // them is skipped.
+	        if (baseBounds.Width <= 0 || baseBounds.Height <= 0)
+	        {
+		        return;
+	        }
+	        int width = Math.Max(4, (int)Math.Round(baseBounds.Width * scale));
+	        int height = Math.Max(4, (int)Math.Round(baseBounds.Height * scale));
+	        int x = (baseBounds.Width - width) / 2;
+	        int y = (baseBounds.Height - height) / 2;
+	        using GraphicsPath graphicsPath = CreateRoundPath(new Rectangle(x, y, width, height), Math.Max(4, (int)Math.Round(radius * scale)));
+	        // The new region is assigned before the old one is disposed, so the control never
+	        // holds a disposed region. Disposing the old one keeps each resize or hover tick from
+	        // leaving a GDI object behind.
+	        Region region = ctrl.Region;
+	        ctrl.Region = new Region(graphicsPath);
+	        if (region != null)
+	        {
+		        region.Dispose();
+	        }
+        }
+	}
+}
