@@ -34,7 +34,7 @@ public class FormContainer : Form
 		base.Size = new Size(1280, 780);
 		MinimumSize = new Size(960, 620);
 		base.StartPosition = FormStartPosition.CenterScreen;
-		BackColor = Container.BgWindow;
+		BackColor = Sources.Container.BgWindow;
 		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
 		{
 			Dock = DockStyle.Left,
@@ -42,9 +42,9 @@ public class FormContainer : Form
 			FlowDirection = FlowDirection.TopDown,
 			WrapContents = false,
 			Padding = new Padding(6, 10, 6, 12),
-			BackColor = Container.BgWindow
+			BackColor = Sources.Container.BgWindow
 		};
-		Image image = Container.LoadSvgIcon("back.svg", 14, Container.TextPrimary);
+		Image image = Sources.Container.LoadSvgIcon("back.svg", 14, Sources.Container.TextPrimary);
 
 		Button button = new Button
 		{
@@ -56,14 +56,14 @@ public class FormContainer : Form
 			Height = 30,
 			FlatStyle = FlatStyle.Flat,
 			BackColor = Color.Transparent,
-			ForeColor = Container.TextPrimary,
+			ForeColor = Sources.Container.TextPrimary,
 			TextAlign = ContentAlignment.MiddleLeft,
 			Font = new Font("Yu Gothic UI", 8.5f),
 			Margin = new Padding(8, 0, 8, 12),
 			Cursor = Cursors.Hand
 		};
 		button.FlatAppearance.BorderSize = 0;
-		button.FlatAppearance.MouseOverBackColor = Container.BgHover;
+		button.FlatAppearance.MouseOverBackColor = Sources.Container.BgHover;
 		ApplyRoundedHover(button, 10, 1.04f);
 		flowLayoutPanel.Controls.Add(button);
 		LocalAccount localAccount = AuthLoader.Load();
@@ -74,13 +74,13 @@ public class FormContainer : Form
 			Margin = new Padding(8, 0, 8, 12),
 			Cursor = Cursors.Hand
 		};
-		Panel panel2 = Container.CreateRoundAvatar(44);
+		Panel panel2 = Sources.Container.CreateRoundAvatar(44);
 		panel2.Location = new Point(4, 5);
 		_sidebarUserLabel = new Label
 		{
 			Text = localAccount.Username + "\nローカル アカウント",
 			Font = new Font("Yu Gothic UI", 8.5f, FontStyle.Regular),
-			ForeColor = Container.TextSecondary,
+			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true,
 			Location = new Point(56, 10)
 		};
@@ -91,7 +91,7 @@ public class FormContainer : Form
 		{
 			Width = 240,
 			Height = 34,
-			BackColor = Container.BgSearch,
+			BackColor = Sources.Container.BgSearch,
 			Margin = new Padding(10, 0, 10, 12)
 		};
 		Panel searchWrap = panel3;
@@ -99,7 +99,7 @@ public class FormContainer : Form
 		{
 			e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 			using GraphicsPath path = CreateRoundPath(new Rectangle(0, 0, searchWrap.Width - 1, searchWrap.Height - 1), 16);
-			using Pen pen = new Pen(Container.BorderCard);
+			using Pen pen = new Pen(Sources.Container.BorderCard);
 			e.Graphics.DrawPath(pen, path);
 		};
 		TextBox textBox = new TextBox
@@ -108,15 +108,15 @@ public class FormContainer : Form
 			BorderStyle = BorderStyle.None,
 			Width = 200,
 			Location = new Point(12, 9),
-			BackColor = Container.BgSearch,
-			ForeColor = Container.TextPrimary,
+			BackColor = Sources.Container.BgSearch,
+			ForeColor = Sources.Container.TextPrimary,
 			Font = new Font("Yu Gothic UI", 9f)
 		};
 		PictureBox pictureBox = new PictureBox
 		{
 			Size = new Size(16, 16),
 			SizeMode = PictureBoxSizeMode.Zoom,
-			Image = Container.LoadSvgIcon("search.svg", 16, Container.TextSecondary),
+			Image = Sources.Container.LoadSvgIcon("search.svg", 16, Sources.Container.TextSecondary),
 			Location = new Point(216, 9)
 		};
 		searchWrap.Controls.Add(textBox);
@@ -175,14 +175,14 @@ public class FormContainer : Form
 		{
 			Dock = DockStyle.Fill,
 			AutoScroll = true,
-			BackColor = Container.BgWindow
+			BackColor = Sources.Container.BgWindow
 		};
 		_centerHost = new Panel
 		{
 			Width = 820,
 			AutoSize = true,
 			Padding = new Padding(10, 28, 10, 40),
-			BackColor = Container.BgWindow
+			BackColor = Sources.Container.BgWindow
 		};
 		_contentArea.Controls.Add(_centerHost);
 		_contentArea.Resize += delegate
@@ -212,7 +212,7 @@ public class FormContainer : Form
 		// The index is taken before the selector is added, so it equals the selector's position.
 		// The click closure captures this copy, not the changing Count.
 		int num = _navSelectors.Count;
-		Button btn = Container.CreateNavButton(svgFileName, label, delegate
+		Button btn = Sources.Container.CreateNavButton(svgFileName, label, delegate
 		{
 			SelectNav(num);
 			onOpen();
@@ -246,7 +246,7 @@ public class FormContainer : Form
 		{
 			Text = _appName + " Update",
 			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
-			ForeColor = Container.TextPrimary,
+			ForeColor = Sources.Container.TextPrimary,
 			AutoSize = true,
 			Margin = new Padding(0, 0, 0, 26)
 		});
@@ -260,14 +260,14 @@ public class FormContainer : Form
 		{
 			Size = new Size(46, 46),
 			SizeMode = PictureBoxSizeMode.Zoom,
-			Image = Container.LoadSvgIcon("update.svg", 46, Container.AccentBlue),
+			Image = Sources.Container.LoadSvgIcon("update.svg", 46, Sources.Container.AccentBlue),
 			Location = new Point(4, 12)
 		};
 		Label statusTitle = new Label
 		{
 			Text = "最新の状態です",
 			Font = new Font("Yu Gothic UI", 10.5f, FontStyle.Bold),
-			ForeColor = Container.TextPrimary,
+			ForeColor = Sources.Container.TextPrimary,
 			AutoSize = true,
 			Location = new Point(66, 12)
 		};
@@ -275,7 +275,7 @@ public class FormContainer : Form
 		{
 			Text = $"最終チェック日時: 今日、{DateTime.Now:HH:mm}",
 			Font = new Font("Yu Gothic UI", 8.5f),
-			ForeColor = Container.TextSecondary,
+			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true,
 			Location = new Point(66, 38)
 		};
@@ -289,7 +289,7 @@ public class FormContainer : Form
 			{
 				if (paused)
 				{
-					statusIcon.Image = Container.LoadSvgIcon("update-disabled.svg", 46, Container.TextSecondary);
+					statusIcon.Image = Sources.Container.LoadSvgIcon("update-disabled.svg", 46, Sources.Container.TextSecondary);
 					statusTitle.Text = "更新プログラムは " + untilText + " まで一時停止しています";
 					statusSub.Text = "一時停止中は新しい更新プログラムを確認またはインストールしません。";
 					actionBtn.Visible = true;
@@ -298,7 +298,7 @@ public class FormContainer : Form
 				}
 				else
 				{
-					statusIcon.Image = Container.LoadSvgIcon("update.svg", 46, Container.AccentBlue);
+					statusIcon.Image = Sources.Container.LoadSvgIcon("update.svg", 46, Sources.Container.AccentBlue);
 					statusTitle.Text = "最新の状態です";
 					statusSub.Text = $"最終チェック日時: 今日、{DateTime.Now:HH:mm}";
 					actionBtn.Visible = true;
@@ -307,7 +307,7 @@ public class FormContainer : Form
 				}
 			}
 		};
-		actionBtn = Container.CreatePrimaryButton("更新プログラムのチェック", async delegate(object? s, EventArgs e)
+		actionBtn = Sources.Container.CreatePrimaryButton("更新プログラムのチェック", async delegate(object? s, EventArgs e)
 		{
 			Button obj = (Button)s;
 			// The button's text doubles as its state. These strings must match the ones set in
@@ -365,12 +365,12 @@ public class FormContainer : Form
 		{
 			Text = "その他のオプション",
 			Font = new Font("Yu Gothic UI", 10f, FontStyle.Bold),
-			ForeColor = Container.TextPrimary,
+			ForeColor = Sources.Container.TextPrimary,
 			AutoSize = true,
 			Margin = new Padding(0, 0, 0, 10)
 		});
-		Panel toggle = Container.CreatePillToggle(isOn: true);
-		Panel control = Container.CreateSettingCard("利用可能になったらすぐに最新の更新プログラムを入手する", "セキュリティ以外の最新の更新プログラム、修正、機能強化がロールアウトされたら、いち早く入手しましょう。", toggle, 800, 68, "update.svg");
+		Panel toggle = Sources.Container.CreatePillToggle(initialState: true);
+		Panel control = Sources.Container.CreateSettingCard("利用可能になったらすぐに最新の更新プログラムを入手する", "セキュリティ以外の最新の更新プログラム、修正、機能強化がロールアウトされたら、いち早く入手しましょう。", toggle, 800, 68, "update.svg");
 		ApplyRoundedHover(control, 14, 1.015f);
 		flowLayoutPanel.Controls.Add(control);
 		pauseCombo = new ComboBox
@@ -378,7 +378,7 @@ public class FormContainer : Form
 			Width = 155,
 			DropDownStyle = ComboBoxStyle.DropDownList,
 			Font = new Font("Yu Gothic UI", 8.5f),
-			BackColor = Container.BgCard
+			BackColor = Sources.Container.BgCard
 		};
 		pauseCombo.Items.AddRange(["1 週間一時停止する", "2 週間一時停止する", "3 週間一時停止する", "停止しない"]);
 		// The default is set before the handler is attached, so building the page does not put it
@@ -405,17 +405,17 @@ public class FormContainer : Form
 				applyPauseState(arg1: false, null);
 			}
 		};
-		Panel control2 = Container.CreateSettingCard("更新の一時停止", "", pauseCombo, 800, 54, "update-disabled.svg");
+		Panel control2 = Sources.Container.CreateSettingCard("更新の一時停止", "", pauseCombo, 800, 54, "update-disabled.svg");
 		ApplyRoundedHover(control2, 14, 1.015f);
 		flowLayoutPanel.Controls.Add(control2);
 		Label label = new Label
 		{
 			Text = ">",
-			ForeColor = Container.TextSecondary,
+			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true,
 			Cursor = Cursors.Hand
 		};
-		Panel control3 = Container.CreateSettingCard("更新の履歴", "", label, 800, 52, "clockandlanguage.svg");
+		Panel control3 = Sources.Container.CreateSettingCard("更新の履歴", "", label, 800, 52, "clockandlanguage.svg");
 		control3.Cursor = Cursors.Hand;
 		// The label takes its own clicks, so the card and the arrow both need the handler.
 		control3.Click += delegate
@@ -428,10 +428,10 @@ public class FormContainer : Form
 		};
 		ApplyRoundedHover(control3, 14, 1.015f);
 		flowLayoutPanel.Controls.Add(control3);
-		Panel control4 = Container.CreateSettingCard("詳細オプション", "配信の最適化、オプションの更新プログラム、その他の更新設定", new Label
+		Panel control4 = Sources.Container.CreateSettingCard("詳細オプション", "配信の最適化、オプションの更新プログラム、その他の更新設定", new Label
 		{
 			Text = ">",
-			ForeColor = Container.TextSecondary,
+			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true
 		}, 800, 68, "System.svg");
 		ApplyRoundedHover(control4, 14, 1.015f);
@@ -455,7 +455,7 @@ public class FormContainer : Form
 			Text = "← " + _appName + " Update に戻る",
 			AutoSize = true,
 			FlatStyle = FlatStyle.Flat,
-			ForeColor = Container.AccentBlue,
+			ForeColor = Sources.Container.AccentBlue,
 			BackColor = Color.Transparent,
 			Cursor = Cursors.Hand,
 			Margin = new Padding(0, 0, 0, 8)
@@ -471,14 +471,14 @@ public class FormContainer : Form
 		{
 			Text = _appName + " Update > 更新の履歴",
 			Font = new Font("Yu Gothic UI", 20f, FontStyle.Bold),
-			ForeColor = Container.TextPrimary,
+			ForeColor = Sources.Container.TextPrimary,
 			AutoSize = true,
 			Margin = new Padding(0, 0, 0, 20)
 		});
-		Panel control = Container.CreateSettingCard("バージョン 1.0.0 初期リリース", "ローカルアカウント認証と自動アップデート基盤を搭載", new Label
+		Panel control = Sources.Container.CreateSettingCard("バージョン 1.0.0 初期リリース", "ローカルアカウント認証と自動アップデート基盤を搭載", new Label
 		{
 			Text = "インストール済み",
-			ForeColor = Container.TextSecondary,
+			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true
 		}, 800, 68, "update.svg");
 		ApplyRoundedHover(control, 14, 1.015f);
@@ -501,7 +501,7 @@ public class FormContainer : Form
 		{
 			Text = "アカウント",
 			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
-			ForeColor = Container.TextPrimary,
+			ForeColor = Sources.Container.TextPrimary,
 			AutoSize = true,
 			Margin = new Padding(0, 0, 0, 20)
 		});
@@ -513,13 +513,13 @@ public class FormContainer : Form
 			Height = 88,
 			Margin = new Padding(0, 0, 0, 18)
 		};
-		Panel panel2 = Container.CreateRoundAvatar(76);
+		Panel panel2 = Sources.Container.CreateRoundAvatar(76);
 		panel2.Location = new Point(4, 6);
 		Label lblHeroName = new Label
 		{
 			Text = localAccount.Username,
 			Font = new Font("Yu Gothic UI", 12f, FontStyle.Bold),
-			ForeColor = Container.TextPrimary,
+			ForeColor = Sources.Container.TextPrimary,
 			AutoSize = true,
 			Location = new Point(96, 14)
 		};
@@ -527,7 +527,7 @@ public class FormContainer : Form
 		{
 			Text = "ローカル アカウント\n管理者",
 			Font = new Font("Yu Gothic UI", 8.5f),
-			ForeColor = Container.TextSecondary,
+			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true,
 			Location = new Point(96, 40)
 		};
@@ -548,13 +548,13 @@ public class FormContainer : Form
 			Width = 240,
 			Font = new Font("Yu Gothic UI", 9.5f)
 		};
-		Panel control = Container.CreateSettingCard("ユーザーの情報 (Username)", "ローカルアカウントの表示名を変更します", textBox, 800, 68, "account.svg");
+		Panel control = Sources.Container.CreateSettingCard("ユーザーの情報 (Username)", "ローカルアカウントの表示名を変更します", textBox, 800, 68, "account.svg");
 		ApplyRoundedHover(control, 14, 1.015f);
 		flowLayoutPanel.Controls.Add(control);
-		Panel control2 = Container.CreateSettingCard("サインイン オプション (Password)", "パスワードはSHA-256でハッシュ化してローカルに保存されます", passTxt, 800, 68, "Privacy.svg");
+		Panel control2 = Sources.Container.CreateSettingCard("サインイン オプション (Password)", "パスワードはSHA-256でハッシュ化してローカルに保存されます", passTxt, 800, 68, "Privacy.svg");
 		ApplyRoundedHover(control2, 14, 1.015f);
 		flowLayoutPanel.Controls.Add(control2);
-		Button button = Container.CreatePrimaryButton("アカウント情報を保存", delegate
+		Button button = Sources.Container.CreatePrimaryButton("アカウント情報を保存", delegate
 		{
 			// Both labels are updated only after Save returns. The sidebar text must keep the same
 			// two-line format the constructor uses.
@@ -584,11 +584,11 @@ public class FormContainer : Form
 		{
 			Text = title,
 			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
-			ForeColor = Container.TextPrimary,
+			ForeColor = Sources.Container.TextPrimary,
 			AutoSize = true,
 			Margin = new Padding(0, 0, 0, 22)
 		});
-		Panel control = Container.CreateSettingCard(title, detail, null, 800, 68, svgFileName);
+		Panel control = Sources.Container.CreateSettingCard(title, detail, null, 800, 68, svgFileName);
 		ApplyRoundedHover(control, 14, 1.015f);
 		flowLayoutPanel.Controls.Add(control);
 		_centerHost.Controls.Add(flowLayoutPanel);
