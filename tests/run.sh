@@ -16,6 +16,8 @@ count() { # adds one runner's totals: $1 passed, $2 failed
   passed=$((passed + $1)); failed=$((failed + $2))
 }
 
+dotnet tool restore
+dotnet build src/Aether.csproj -nologo -v q
 dotnet build tests/Settings.Tests/Settings.Tests.csproj -nologo -v q
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 set +e

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Aether.GameEntities;
 using Aether.Components;
 using Aether.CmpMessages;
+using Aether.GameStates;
 
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;

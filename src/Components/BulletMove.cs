@@ -168,9 +168,9 @@ namespace Aether.Components
 					dir = inDir + 360 + 360 * tmp;
 			}
 
-			if (_dirType == DirType.SEQUENTIAL)
+			if (_dirType == DirType.SEQUENCE)
 			{
-				// For SEQUENTIAL the value is a per-frame increment added every frame of the
+				// For SEQUENCE the value is a per-frame increment added every frame of the
 				// change, not a target angle.
 				_sequenceIncrement = dir;
 				_newDirection = _curDirection + dir;
@@ -290,7 +290,7 @@ namespace Aether.Components
 				_changeDirection = false;
 				_dirCurFrames = 1;
 			}
-			if (_dirType == DirType.SEQUENTIAL)
+			if (_dirType == DirType.SEQUENCE)
 			{
 				_curDirection += _sequenceIncrement;
 			}

@@ -46,7 +46,7 @@ namespace GCLanvonorLib
             _backBuffer.GraphicsDevice.SetRenderTarget(0, _backBuffer);
 
             // Clear the color target to black
-            _backBuffer.GraphicsDevice.Clear(ClearOptions.Target, Microsoft.Xna.Framework.Graphics.Color.Black, 1f, 0);
+            _backBuffer.GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 1f, 0);
 
             // Unset the render target
             _backBuffer.GraphicsDevice.SetRenderTarget(0, null);

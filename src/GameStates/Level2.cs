@@ -2,9 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Aether.GameEntities;
-using Aether.Geometry;
 using Aether.Renderables;
-using Aether.Collision;
 using Aether.Components;
 
 namespace Aether.GameStates

@@ -2,9 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Aether.GameEntities;
-using Aether.Geometry;
 using Aether.Renderables;
-using Aether.Collision;
 using Aether.Components;
 
 namespace Aether.GameStates
@@ -70,7 +68,7 @@ namespace Aether.GameStates
 				_fade = Util.CreateFadeComponent();
 			}
 
-			_fade.FadeIn(30, Microsoft.Xna.Framework.Graphics.Color.Black, DefaultBucket);
+			_fade.FadeIn(30, Color.Black, DefaultBucket);
 		}
 
 		public override void Update()

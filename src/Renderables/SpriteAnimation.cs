@@ -51,7 +51,7 @@ namespace Aether.Renderables
 			_currentFrame = 0;
 			
 			_frames = new Rectangle[numFrames];
-			if (animationDirection == AnimationDirection.HORIZONTAL)
+			if (animationDirection == AnimationDirection.ANIMATE_LEFT_TO_RIGHT)
 			{
 				// Frames lie side by side in a single row starting at the offset; for example, a
 				// width of 32 puts frame 2 at x = xOffset + 64.

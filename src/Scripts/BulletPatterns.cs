@@ -1,6 +1,5 @@
 using Aether.GameEntities;
 using Aether.GameStates;
-using GameHandle;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

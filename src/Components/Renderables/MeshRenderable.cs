@@ -1,4 +1,3 @@
-using Aether.Scene;
 using Microsoft.Xna.Framework.Graphics;
 
 
