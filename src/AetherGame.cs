@@ -148,10 +148,13 @@ namespace Aether
             _miniViewport.Height = 560;
             _miniViewport.X = 30;
             _miniViewport.Y = 20;
+            _miniViewport.MaxDepth = 1;
 
 	        //set the normresolution sizes
             _normViewport.Width = presentParams.BackBufferWidth;
             _normViewport.Height = presentParams.BackBufferHeight;
+            // A depth range of 0 to 0 would make Viewport.Unproject divide by zero.
+            _normViewport.MaxDepth = 1;
         }
 
         private void CreateAndInitRenderTargets()

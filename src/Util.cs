@@ -193,7 +193,7 @@ namespace Aether
 
             // Add rendering component
             StaticModel staticModel = entity.AddComponent<StaticModel>(CmpType.RENDERABLE);
-            staticModel.SetModel("frogKing", Game.GameState.DefaultBucket);
+            staticModel.SetModel(modelName, Game.GameState.DefaultBucket);
 
             // Add target component (for player's homing shots)
             IsTarget isTargetCmp = entity.AddComponent<IsTarget>(CmpType.IS_TARGET);

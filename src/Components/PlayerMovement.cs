@@ -24,10 +24,8 @@ namespace Aether.Components
 
         public void SetMoveSpeed(float scatterSpeed, float focusSpeed)
         {
-            // Each speed is stored in the other field: the focusSpeed argument ends up in
-            // _scatterSpeed and the scatterSpeed argument in _focusSpeed.
-            _scatterSpeed = focusSpeed;
-            _focusSpeed = scatterSpeed;
+            _scatterSpeed = scatterSpeed;
+            _focusSpeed = focusSpeed;
         }
 
         public override void Update()
