@@ -31,6 +31,7 @@ public class FormContainer : Form
 		_appName = appName;
 		_updater = new UpdateService("https://example.com/version.json");
 		Text = _appName + " - 設定";
+		Icon = LoadAppIcon();
 		base.Size = new Size(1280, 780);
 		MinimumSize = new Size(960, 620);
 		base.StartPosition = FormStartPosition.CenterScreen;
