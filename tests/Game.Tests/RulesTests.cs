@@ -257,6 +257,46 @@ namespace Aether.Tests
         }
 
         [Fact]
+        public void HomingShotsTurnTowardTheirTargetAndExpireAfterTheirLifeTime()
+        {
+            Level1 level = QuietLevel();
+            PlayerShooting shooting = (PlayerShooting)level.Player.GetComponent(CmpType.PLAYER_SHOOTING);
+            Entity Fire(Entity target)
+            {
+                shooting.FireHomingShot(target, 0, 0.1f, 600);
+                _driver.Frames(1);
+                return level.PlayerBullets.ActiveEntityList.Last(b => b.GetComponent(CmpType.ENEMY_HOMING) != null);
+            }
+
+            Entity shot = Fire(level.Boss);
+            float Miss()
+            {
+                Vector3 start = shot.Position;
+                _driver.Frames(1);
+                Vector3 heading = Vector3.Normalize(shot.Position - start);
+                return System.MathF.Acos(Vector3.Dot(heading, Vector3.Normalize(level.Boss.Position - shot.Position)));
+            }
+            // The angle between its heading and the boss shrinks with every update.
+            float miss = Miss();
+            for (int i = 0; i < 8; i++)
+            {
+                float next = Miss();
+                Assert.True(next < miss);
+                miss = next;
+            }
+
+            level.PlayerBullets.RecycleAll();
+            // Circling a post beside the ship, a shot stays in the window until its 200 updates are over.
+            Entity post = level.EntityManager.New();
+            Util.InitSceneObjectComponent(post, level.Player.Position + new Vector3(3000, 0, 0));
+            Entity circling = Fire(post);
+            _driver.Frames(190);
+            Assert.False(circling.IsRecycled);
+            _driver.Frames(12);
+            Assert.True(circling.IsRecycled);
+        }
+
+        [Fact]
         public void ResultTextListsEachSetAndTheNoDamageBonusOnlyWithoutHits()
         {
             foreach (int hits in new[] { 0, 2 })

@@ -23,9 +23,11 @@ namespace Aether.Tests
         }
 
         [Fact]
-        public void TheGameStartsAndEscapeQuitsFromTheSplashAndTheMenu()
+        public void TheGameStartsAndEscapeOrTheExitItemQuits()
         {
-            foreach (bool skipToMenu in new[] { false, true })
+            // Escape on the splash, Escape in the menu, and the menu's Exit item.
+            string[][] quits = { new[] { "Escape" }, new[] { "Return", "Escape" }, new[] { "Return", "Up", "Return" } };
+            foreach (string[] keys in quits)
             {
                 string game = Path.Combine(AppContext.BaseDirectory, "Aether.dll");
                 using Process process = Process.Start(new ProcessStartInfo("dotnet", "\"" + game + "\"") { UseShellExecute = false });
@@ -33,9 +35,8 @@ namespace Aether.Tests
                 {
                     Thread.Sleep(4000);
                     Assert.False(process.HasExited);
-                    if (skipToMenu)
-                        Key("Return");
-                    Key("Escape");
+                    foreach (string key in keys)
+                        Key(key);
                     Assert.True(process.WaitForExit(10000));
                 }
                 finally
