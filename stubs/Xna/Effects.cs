@@ -103,7 +103,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class EffectParameterCollection : IEnumerable<EffectParameter>
+    public class EffectParameterCollection
     {
         private readonly Dictionary<string, EffectParameter> _parameters = new Dictionary<string, EffectParameter>();
 
@@ -129,10 +129,6 @@ namespace Microsoft.Xna.Framework.Graphics
             }
             return Matrix.Identity;
         }
-
-        public IEnumerator<EffectParameter> GetEnumerator() => _parameters.Values.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class EffectPass
