@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -208,6 +209,45 @@ public class FormContainer : Form
 		_centerHost.Location = new Point(x, 0);
 	}
 
+	/// <summary>
+	/// Takes the shown page off the host and disposes it once the event that switched pages is
+	/// over, since that event may come from a control of the page itself.
+	/// </summary>
+	private void ClearPage()
+	{
+		Control[] page = _centerHost.Controls.Cast<Control>().ToArray();
+		_centerHost.Controls.Clear();
+		if (page.Length > 0)
+		{
+			BeginInvoke(new Action(delegate
+			{
+				foreach (Control control in page)
+				{
+					DisposeControls(control);
+					control.Dispose();
+				}
+			}));
+		}
+	}
+
+	/// <summary>
+	/// Disposes the controls under the parent with the fonts they were given; their hover timers
+	/// go with them. A control that shows its parent's font leaves that font alone.
+	/// </summary>
+	private static void DisposeControls(Control parent)
+	{
+		foreach (Control control in parent.Controls.Cast<Control>().ToArray())
+		{
+			DisposeControls(control);
+			Font font = control.Font;
+			control.Dispose();
+			if (font != parent.Font)
+			{
+				font.Dispose();
+			}
+		}
+	}
+
 	private int AddNavItem(FlowLayoutPanel sidebar, string svgFileName, string label, Action onOpen)
 	{
 		// The index is taken before the selector is added, so it equals the selector's position.
@@ -234,8 +274,8 @@ public class FormContainer : Form
 
 	private void ShowUpdateView()
 	{
-		// Every page is rebuilt from scratch. Nothing from the previous page survives Clear.
-		_centerHost.Controls.Clear();
+		// Every page is rebuilt from scratch. The previous page is disposed, not kept.
+		ClearPage();
 		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
 		{
 			Width = 800,
@@ -443,7 +483,7 @@ public class FormContainer : Form
 
 	private void ShowUpdateHistoryView()
 	{
-		_centerHost.Controls.Clear();
+		ClearPage();
 		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
 		{
 			Width = 800,
@@ -490,7 +530,7 @@ public class FormContainer : Form
 
 	private void ShowAccountView()
 	{
-		_centerHost.Controls.Clear();
+		ClearPage();
 		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
 		{
 			Width = 800,
@@ -573,7 +613,7 @@ public class FormContainer : Form
 
 	private void ShowSimpleSection(string title, string svgFileName, string detail)
 	{
-		_centerHost.Controls.Clear();
+		ClearPage();
 		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
 		{
 			Width = 800,
@@ -650,6 +690,10 @@ public class FormContainer : Form
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer
         {
             Interval = 15
+        };
+        ctrl.Disposed += delegate
+        {
+            timer.Dispose();
         };
         timer.Tick += delegate
         {

@@ -93,7 +93,9 @@ public class FormContainerTests : IDisposable
 
 	private Button NavButton(string label) => Find<Button>().First(b => b.Text.TrimStart(' ', '•') == label);
 
-	private string PageTitle() => _form.Controls.Cast<Control>().First(c => c.Dock == DockStyle.Fill).Controls[0].Controls[0].Controls[0].Text;
+	private Control CenterHost() => _form.Controls.Cast<Control>().First(c => c.Dock == DockStyle.Fill).Controls[0];
+
+	private string PageTitle() => CenterHost().Controls[0].Controls[0].Text;
 
 	[Fact]
 	public void StartOpensTheUpdatePageWithSidebarAccountAndSearch()
@@ -121,7 +123,11 @@ public class FormContainerTests : IDisposable
 		};
 		foreach (var page in pages)
 		{
+			var previous = All(CenterHost()).ToList();
 			NavButton(page.Key).PerformClick();
+			// The page that was shown is disposed, not left behind.
+			Pump(() => previous.All(c => c.IsDisposed), 2000);
+			Assert.All(previous, c => Assert.True(c.IsDisposed));
 			Assert.Equal(page.Key, PageTitle());
 			Assert.Contains(Find<Label>(), l => l.Text.EndsWith(page.Value));
 			Assert.Equal(Sources.Container.BgSelected, NavButton(page.Key).BackColor);
