@@ -134,7 +134,7 @@ namespace Aether
                         }
                         else
                         {
-                            xDirection = 1;
+                            xDirection = _speed;
                         }
                     }
 
@@ -164,10 +164,8 @@ namespace Aether
                     Owner.Position = _endPos;
                 }
 
-                // This only snaps once _curTime reaches _totalTime, which for moves longer than
-                // one frame happens after the easing has already stopped, so the end point comes
-                // from the physics alone.
-                if (_curTime / _totalTime >= 1)
+                // Once the easing is over, the boss is put exactly on the end point.
+                if (_curTime >= 1)
                 {
                     Owner.Position = _endPos;
                 }

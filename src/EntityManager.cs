@@ -99,7 +99,7 @@ namespace Aether
         /// </summary>
         public void RecycleAll()
         {
-            //recycle queue, no need to remove since we're clearing it anyway
+            //recycle queue; HandleQueuedEntities still moves them in and then back to the pool
             foreach (Entity entity in this._activeQueue)
             {
                 if (entity.IsActive)
@@ -107,7 +107,6 @@ namespace Aether
                     entity.Recycle();
                 }
             }
-            this._activeQueue.Clear();
             foreach (Entity entity in this._activeEntityList)
             {
                 if (entity.IsActive)
@@ -130,7 +129,6 @@ namespace Aether
                     entity.Recycle();
                 }
             } 
-            this._activeQueue.Clear();
             foreach (Entity entity in this._activeEntityList)
             {
                 if (entity.IsActive && !entity.DoNotRecycle)

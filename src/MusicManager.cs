@@ -36,9 +36,11 @@ namespace Aether
 				return;
 			if (!_mute)
 			{
-				// A stopped or prepared cue starts from the beginning. A paused one continues
-				// where it was.
-				if (_music.IsStopped || _music.IsPrepared)
+				// A stopped cue cannot play again, so a fresh one of the same name starts from the
+				// beginning, as a prepared one does. A paused one continues where it was.
+				if (_music.IsStopped)
+					_music = GameHandle.Game.SoundBank.GetCue(_music.Name);
+				if (_music.IsPrepared)
 					_music.Play(); // simple play (no fade)
 				else if (_music.IsPaused)
 					_music.Resume();

@@ -145,6 +145,7 @@ namespace Aether.Components
 		{
 			base.Recycle();
 			_actionList.Clear();
+			_setList.Clear();
 		}
 	}
 }

@@ -205,6 +205,7 @@ namespace Aether.Components
 			if (_hAccelTotalFrames > 0)
 			{
 				_changeHAccel = true;
+				_hStartAccel = _curHAccel;
 				_hAccelCurFrames = 0;
 			}
 			else
@@ -215,6 +216,7 @@ namespace Aether.Components
 			if (_vAccelTotalFrames > 0)
 			{
 				_changeVAccel = true;
+				_vStartAccel = _curVAccel;
 				_vAccelCurFrames = 0;
 			}
 			else

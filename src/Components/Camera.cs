@@ -282,6 +282,7 @@ namespace Aether.Components
 			// so rounding error does not build up over the glide.
 			_at = _startAt + _curTime * _interpolateAtDir;
 			Position = _startPos + _curTime * _interpolatePosDir;
+			_view = Matrix.CreateLookAt(Position, _at, _up);
 			
 			UpdateFrustum();
 		}
@@ -289,6 +290,7 @@ namespace Aether.Components
 		public void MoveCamera(Vector3 pos, Vector3 lookAt, float frames)
 		{
 			_isInterpolating = true;
+			_curTime = 0;
 
 			_startPos = Owner.Position;
 			// The step is the total offset split over the frame count, so each Update advances
@@ -424,7 +426,9 @@ namespace Aether.Components
 			{
 				_mwheel = _curMouseState.ScrollWheelValue;
 				Position -= _zoom;
-				_view.Translation = -Position;
+				// The target moves with the eye, so the view keeps its direction.
+				_at -= _zoom;
+				_view = Matrix.CreateLookAt(Position, _at, _up);
 
 				// The frustum and bullet bounds are refreshed only while Left Control is held, so
 				// by default culling keeps using the view from before the zoom.
@@ -437,7 +441,8 @@ namespace Aether.Components
 			{
 				_mwheel = _curMouseState.ScrollWheelValue;
 				Position += _zoom;
-				_view.Translation = -Position;
+				_at += _zoom;
+				_view = Matrix.CreateLookAt(Position, _at, _up);
 
 				if (_curKeyboardState.IsKeyDown(Keys.LeftControl))
 				{

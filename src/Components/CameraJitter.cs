@@ -121,17 +121,19 @@ namespace Aether.Components
         }
 
         /// <summary>
-        /// Saves the current view as the resting pose. If this runs during a shake, the
-        /// already-offset view becomes the new resting pose.
+        /// Saves the current view as the resting pose. If this runs during a shake, the shake
+        /// starts over from the pose saved before it.
         /// </summary>
         private void PrepareForJitter()
         {
             Camera cam = Game.GameState.Camera;
+            if (!_isJittering)
+            {
+                _originalAt = cam.At;
+                _originalPosition = cam.Position;
+            }
             _isJittering = true;
             _jitterCurTime = 0;
-
-            _originalAt = cam.At;
-            _originalPosition = cam.Position;
         }
     }
 }

@@ -42,15 +42,7 @@ namespace Aether.Components
 			_fadingIn = fadingIn;
 
 			HUDRenderable hud = (HUDRenderable)Owner.GetComponent(CmpType.HUD_RENDERABLE);
-			if (hud.Bucket != bucket)
-			{
-				if (hud.IsActive)
-				{
-					hud.Bucket.RemoveHUDRenderable(hud);
-					bucket.AddHUDRenderable(hud);
-				}
-				hud.Bucket = bucket;
-			}
+			hud.Bucket = bucket;
 			// A white square tinted by the colour, stretched over the whole back buffer and drawn
 			// in front of every other sprite of the bucket.
 			hud.SetTexture("whitesquare");

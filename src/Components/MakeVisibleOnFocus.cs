@@ -24,20 +24,20 @@ namespace Aether.Components
             //only make visible during the frame if the player is focusing
             Owner.GetComponent(CmpType.RENDERABLE).IsActive = _activeState;
 
-            //assume that we will always focus the next frame
-            _activeState = true;
+            //assume that we will not focus the next frame
+            _activeState = false;
         }
 
         public override bool ProcessMessage(CmpMessage msg)
         {
-            // Any MOVE_FOCUS message received since the last Update hides the renderable on the
+            // Any MOVE_FOCUS message received since the last Update shows the renderable on the
             // next Update. The owner must have a RENDERABLE component.
             base.ProcessMessage(msg);
 
             switch (msg.Type)
             {
                 case MsgType.MOVE_FOCUS:
-                    _activeState = false;
+                    _activeState = true;
                     return true;
                 default:
                     return false;

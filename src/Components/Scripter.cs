@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Aether;
 using Aether.GameEntities;
 namespace Aether.Components
@@ -33,7 +34,7 @@ namespace Aether.Components
 			set { _prevBulletSpeed = value; }
 		}
 
-		public int GetWait(int stackIndex) { return _waitList[0]; }
+		public int GetWait(int stackIndex) { return _waitList[stackIndex]; }
 
 		/// <summary>
 		/// stackIndex must already exist. Only AddIActionComponent grows _waitList.
@@ -126,7 +127,9 @@ namespace Aether.Components
 
 			for (int i = 0; i < c._actionStackList.Count; ++i)
 			{
-				foreach (IActionComponent cmp in c._actionStackList[i])
+				// A stack enumerates from the top, so it is walked bottom up to push the copies in
+				// the same order.
+				foreach (IActionComponent cmp in c._actionStackList[i].Reverse())
 				{
 					AddIActionComponent(cmp.Clone() as IActionComponent, i);
 				}

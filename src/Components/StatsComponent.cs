@@ -34,9 +34,9 @@ namespace Aether.Components
             // times -1000 is int arithmetic that is widened only afterwards.
             long damage = _setInfo.HitCount * -1000;
             long graze = _setInfo.GrazeCount * 100L;
-            // The clamp runs before the no-damage bonus is added, so the bonus is never cancelled
-            // by a negative subtotal. ClearBonus is shown but not added here.
-            long finalScore = Math.Max(_setInfo.Score + damage + graze, 0);
+            // The clamp runs before the no-damage and clear bonuses are added, so neither is
+            // cancelled by a negative subtotal.
+            long finalScore = Math.Max(_setInfo.Score + damage + graze, 0) + _setInfo.ClearBonus;
 
             if (damage == 0)
             {

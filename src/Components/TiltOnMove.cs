@@ -65,11 +65,12 @@ namespace Aether.Components
                 // The progress is advanced twice per frame while tilting, so a speed of 0.1
                 // reaches full tilt in five frames.
                 _tiltCurAngle += _tiltSpeed;
-                Owner.SceneObject.Local.Rotation = Quaternion.Slerp(_startRot, _leftRot, _tiltCurAngle);
+                Owner.SceneObject.Local.Rotation = Quaternion.Slerp(_startRot, _leftRot, Math.Min(_tiltCurAngle, 1));
 
                 _tiltCurAngle += _tiltSpeed;
 
-                // Clamped to 1 so the held tilt rests exactly at the target rotation.
+                // Clamped to 1, here and in the blend, so the held tilt rests exactly at the
+                // target rotation.
                 if (_tiltCurAngle > 1)
                 {
                     _tiltCurAngle = 1;
@@ -79,7 +80,7 @@ namespace Aether.Components
             if(_tiltDirection == TiltDirection.RIGHT)
             {
                 _tiltCurAngle += _tiltSpeed;
-                Owner.SceneObject.Local.Rotation = Quaternion.Slerp(_startRot, _rightRot, _tiltCurAngle);
+                Owner.SceneObject.Local.Rotation = Quaternion.Slerp(_startRot, _rightRot, Math.Min(_tiltCurAngle, 1));
 
                 _tiltCurAngle += _tiltSpeed;
 

@@ -1020,9 +1020,8 @@ namespace Aether.GameEntities
 		#endregion
 		
 		/// <summary>
-		/// Reuses the original stack index given at Init, not the one passed in. Counts are
-		/// decremented on the shared Number, so a clone made by Init copies the reference and
-		/// shares the remaining count.
+		/// Reuses the original stack index given at Init, not the one passed in. Number is a
+		/// struct, so a clone made by Init copies the remaining count and counts down on its own.
 		/// </summary>
 		public void Run(Entity owner, int DONOTUSE)
 		{

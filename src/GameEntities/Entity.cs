@@ -371,11 +371,11 @@ namespace Aether.GameEntities
 
         /// <summary>
         /// Deactivates now; the slot is only cleared when the remove queue is flushed. Throws if
-        /// the component is missing or not attached.
+        /// the component is missing; a recycled one, no longer attached, is removed too.
         /// </summary>
         public void RemoveComponent(CmpType type)
         {
-            Component comp = GetComponent(type);
+            Component comp = _componentList[(int)type];
             comp.IsActive = false;
             _componentRemoveQueue.Add(comp);
         }

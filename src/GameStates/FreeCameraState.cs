@@ -84,6 +84,7 @@ namespace Aether.GameStates
 		
 		public override void OnEnd()
 		{
+			base.OnEnd();
 			Game.Music.Play();
 			_game.MotionBlurEnabled = _prevMotionBlurState;
 		}

@@ -69,15 +69,15 @@ namespace Aether.GameStates
 		public override void Update()
 		{
             base.Update();
-            // Each iteration runs a full physics, scene graph and queue pass on the previous
-            // state, so with n special entities those passes run n times per frame.
+            // The special entities update, then the previous state runs one physics, scene graph
+            // and queue pass.
             foreach (Entity entity in _prevState._specialEntities)
             {
                 entity.Update();
-                _prevState.PhysicsEngine.Update();
-                _prevState.UpdateSceneGraph();
-                _prevState.HandleQueuedEntities();
             }
+            _prevState.PhysicsEngine.Update();
+            _prevState.UpdateSceneGraph();
+            _prevState.HandleQueuedEntities();
 
             // A new TextString is queued every frame, so the text manager must clear its queue on
             // each draw or the text accumulates.

@@ -63,7 +63,15 @@ namespace Aether.Renderables
 		public RenderBucket Bucket
 		{
 			get { return _bucket; }
-			set { _bucket = value; }
+			set
+			{
+				// An active renderable moves its registration to the new bucket.
+				if (_isActive)
+					_bucket.RemoveHUDRenderable(this);
+				_bucket = value;
+				if (_isActive)
+					_bucket.AddHUDRenderable(this);
+			}
 		}
 		
 		/// <summary>
@@ -301,10 +309,12 @@ namespace Aether.Renderables
 		/// </summary>
 		public void Draw()
 		{
-			// When animations exist but Update has not yet chosen one, _currentAnimation is still
-			// null and the lookup throws.
+			// When animations exist but Update has not yet chosen one, there is no frame to draw.
 			if (_animations.Count > 0)
-				SpriteBatch.Draw(_texture, _position, _animations[_currentAnimation].CurrentFrame, _color, _angle, _origin, _scale, _flip, _depth);
+			{
+				if (_currentAnimation != null)
+					SpriteBatch.Draw(_texture, _position, _animations[_currentAnimation].CurrentFrame, _color, _angle, _origin, _scale, _flip, _depth);
+			}
 			else
 				SpriteBatch.Draw(_texture, _position, _rect, _color, _angle, _origin, _scale, _flip, _depth);
 			
@@ -319,6 +329,7 @@ namespace Aether.Renderables
 			
 			// Pooled objects lose their animations, so each reuse must add them again.
 			Animations.Clear();
+			_currentAnimation = null;
 		}
 		
 		public override void Dispose()

@@ -144,6 +144,8 @@ namespace Aether.Renderables
 
         public override void Dispose()
         {
+            // Leaves its buckets while it still knows them.
+            IsActive = false;
             _bucketList.Clear();
             _materialList.Clear();
             Dispose(true);

@@ -128,14 +128,15 @@ namespace Aether.SceneGraph
             }
 
             // Scale is combined per component and rotations are multiplied, which only matches the
-            // matrix product when scales are uniform. Only the rotation's first column is
-            // multiplied by lhs scale when rhs translation is transformed.
+            // matrix product when scales are uniform. The rhs translation is scaled by lhs scale,
+            // then rotated by lhs rotation.
             SysMat mat = SysMat.CreateFromQuaternion(lhs.Rotation);
+            _isIdentity = false;
             _scale = lhs._scale * rhs._scale;
             _rotation = SysQuat.Multiply(lhs._rotation, rhs._rotation);
-            _translation.X = lhs._scale.X * mat.M11 * rhs._translation.X + mat.M21 * rhs._translation.Y + mat.M31 * rhs._translation.Z + lhs._translation.X;
-            _translation.Y = lhs._scale.Y * mat.M12 * rhs._translation.X + mat.M22 * rhs._translation.Y + mat.M32 * rhs._translation.Z + lhs._translation.Y;
-            _translation.Z = lhs._scale.Z * mat.M13 * rhs._translation.X + mat.M23 * rhs._translation.Y + mat.M33 * rhs._translation.Z + lhs._translation.Z;
+            _translation.X = lhs._scale.X * mat.M11 * rhs._translation.X + lhs._scale.Y * mat.M21 * rhs._translation.Y + lhs._scale.Z * mat.M31 * rhs._translation.Z + lhs._translation.X;
+            _translation.Y = lhs._scale.X * mat.M12 * rhs._translation.X + lhs._scale.Y * mat.M22 * rhs._translation.Y + lhs._scale.Z * mat.M32 * rhs._translation.Z + lhs._translation.Y;
+            _translation.Z = lhs._scale.X * mat.M13 * rhs._translation.X + lhs._scale.Y * mat.M23 * rhs._translation.Y + lhs._scale.Z * mat.M33 * rhs._translation.Z + lhs._translation.Z;
 
             return this;
         }

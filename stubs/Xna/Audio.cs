@@ -1,7 +1,8 @@
 // Stand-in for XNA's XACT audio (AudioEngine, WaveBank, SoundBank, Cue): the sound banks
 // (Content\Audio\GameSound.xgs, Wave Bank.xwb, Sound Bank.xsb) are missing and can only be built
 // on Windows. It is silent; its cues keep their real state (prepared, playing, paused, stopped,
-// disposed), and a cue plays until it is stopped, as the game's looping music does.
+// disposed), a cue plays until it is stopped, as the game's looping music does, and, as in XNA,
+// only a prepared cue can start playing.
 using System;
 
 namespace Microsoft.Xna.Framework.Audio
@@ -78,12 +79,15 @@ namespace Microsoft.Xna.Framework.Audio
         public bool IsDisposed => _state == CueState.Disposed;
 
         /// <summary>
-        /// A paused cue counts as playing too; a disposed cue cannot play.
+        /// A paused cue counts as playing too. Only a prepared cue can play: one that has played
+        /// cannot start again, and a disposed cue cannot play.
         /// </summary>
         public void Play()
         {
             if (_state == CueState.Disposed)
                 throw new ObjectDisposedException(Name);
+            if (_state != CueState.Prepared)
+                throw new InvalidOperationException("The cue " + Name + " has already been played.");
             _state = CueState.Playing;
         }
 

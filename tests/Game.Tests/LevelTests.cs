@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Aether.Components;
 using Aether.GameEntities;
 using Aether.GameStates;
@@ -82,12 +83,18 @@ namespace Aether.Tests
             float x = player.Position.X;
             _driver.Frames(1);
             float step = player.Position.X - x;
+            Component indicator = player._childEntityList.Values.Single(c => c.GetComponent(CmpType.MAKE_VISIBLE_ON_FOCUS) != null).GetComponent(CmpType.RENDERABLE);
+            Assert.False(indicator.IsActive);
             _driver.Hold(Keys.LeftShift);
             _driver.Frames(2);
             x = player.Position.X;
             _driver.Frames(1);
             float focusedStep = player.Position.X - x;
+            // The bullet indicator shows only while focusing.
+            Assert.True(indicator.IsActive);
             _driver.Release(Keys.Right, Keys.LeftShift);
+            _driver.Frames(2);
+            Assert.False(indicator.IsActive);
             Assert.Equal(200, step, 1);
             Assert.Equal(100, focusedStep, 1);
 
@@ -237,6 +244,27 @@ namespace Aether.Tests
                 _driver.Frames(1);
             Assert.Same(level, _driver.State);
             Assert.InRange(frames, 400, 600);
+            // The level fades back in over its enemy bullet bucket, and only there.
+            var fade = (HUDRenderable)level._fade.Owner.GetComponent(CmpType.HUD_RENDERABLE);
+            Assert.Contains(fade, GameDriver.Field<List<HUDRenderable>>(level.EnemyBulletBucket, "_hudRenderableList"));
+            Assert.DoesNotContain(fade, GameDriver.Field<List<HUDRenderable>>(level.DefaultBucket, "_hudRenderableList"));
+        }
+
+        [Fact]
+        public void TheMouseWheelMovesATurnedCameraAlongZAndKeepsItsDirection()
+        {
+            Level1 level = StartLevel(1);
+            Camera camera = level.Camera;
+            camera.RotateYawPitch(60, 30);
+            Vector3 position = camera.Position;
+            Vector3 forward = Matrix.Invert(camera.View).Forward;
+            FieldInfo scroll = typeof(Mouse).GetField("ScrollY", BindingFlags.Static | BindingFlags.NonPublic);
+            scroll.SetValue(null, (int)scroll.GetValue(null) + 120);
+            _driver.Frames(1);
+            Matrix eye = Matrix.Invert(camera.View);
+            Assert.Equal(position.Z - 1500, camera.Position.Z, 1);
+            Assert.True(Vector3.Distance(camera.Position, eye.Translation) < 1);
+            Assert.True(Vector3.Distance(forward, eye.Forward) < 0.001f);
         }
 
         [Fact]

@@ -163,10 +163,14 @@ namespace Aether.Tests
                 Assert.Equal(attack, sets.Peek().CurAttack);
                 Assert.Equal(health.MaxHealth, health.Health);
             }
+            SetInfo first = Stats.SetsInfoList[0];
+            first.Score = 0;
             health.Health = 0;
             _driver.Frames(1);
             Assert.Equal(1, sets.Peek().CurAttack);
             Assert.Equal(2, Stats.SetsInfoList.Count);
+            // The set's final score holds both the no-damage and the clear bonus it shows.
+            Assert.Equal(first.NoDamageBonus + first.ClearBonus, first.Score);
             for (int attack = 2; attack <= 4; attack++)
             {
                 health.Health = 0;
@@ -294,6 +298,93 @@ namespace Aether.Tests
             Assert.False(circling.IsRecycled);
             _driver.Frames(12);
             Assert.True(circling.IsRecycled);
+        }
+
+        [Fact]
+        public void ARecycledBossStartsItsSetsAfresh()
+        {
+            Level1 level = QuietLevel();
+            Entity boss = level.Boss;
+            boss.Recycle();
+            level.EntityManager.HandleQueuedEntities();
+            Entity reused = Util.CreateBoss(1.0f, "boss1");
+            Assert.Same(boss, reused);
+            BossLives lives = (BossLives)reused.GetComponent(CmpType.BOSS_LIVES);
+            lives.StartSet(1, 0, 0);
+            lives.AddAttack(Action.Default());
+            lives.Begin();
+            SetInfo set = GameDriver.Field<Queue<SetInfo>>(lives, "_setList").Single();
+            Assert.Equal(1, set.NumAttacks);
+            Assert.Same(set, Stats.SetsInfoList.Last());
+        }
+
+        [Fact]
+        public void EntitiesRecycledStillQueuedReturnToThePoolAndRecycledOnesDispose()
+        {
+            Level1 level = QuietLevel();
+            var pool = GameDriver.Field<List<Entity>>(level.EnemyBullets, "_inactiveEntityList");
+            Entity bullet = Util.CreateBullet(new Vector3(0, 3000, 0), "greenBullet");
+            level.EnemyBullets.RecycleAll();
+            Entity bomb = Util.CreateBullet(new Vector3(0, 3000, 0), "greenBullet");
+            level.EnemyBullets.RecycleAllRecycleable();
+            _driver.Frames(1);
+            Assert.Contains(bullet, pool);
+            Assert.Contains(bomb, pool);
+            Assert.Null(bullet.Physics);
+            Assert.DoesNotContain(bullet, level.EnemyBullets.ActiveEntityList);
+
+            // A state's end disposes its managers, pooled entities and their recycled components
+            // included.
+            level.EnemyBullets.Dispose();
+            Assert.All(pool, e => Assert.Null(GameDriver.Field<List<Component>>(e, "_componentList").FirstOrDefault(c => c != null)));
+        }
+
+        [Fact]
+        public void TheResultScreenRunsThePlayStatesPhysicsOncePerFrame()
+        {
+            Level1 level = QuietLevel();
+            Assert.Equal(2, level._specialEntities.Count);
+            var player = Body(level, CollideType.PLAYER, EntityType.PLAYER, new Vector3(0, 0, 0));
+            Body(level, CollideType.ENEMY_BULLET, EntityType.ENEMY_BULLET, new Vector3(150, 0, 0));
+            _driver.Game.GameState = new ResultScreen(_driver.Game, level, true);
+            _driver.Frames(2);
+            player.recorder.Messages.Clear();
+            _driver.Frames(1);
+            Assert.Single(Hits(player.recorder));
+        }
+
+        [Fact]
+        public void WorldTransformsFollowTheParentsScaleRotationAndTranslation()
+        {
+            var root = new SceneGraph.SceneObject();
+            root.Local.Scale = new Vector3(2, 2, 2);
+            root.Local.Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, MathHelper.PiOver2);
+            root.Local.Translation = new Vector3(100, 0, 0);
+            var child = new SceneGraph.SceneObject();
+            child.Local.Translation = new Vector3(0, 10, 5);
+            var grandchild = new SceneGraph.SceneObject();
+            grandchild.Local.Translation = new Vector3(3, 0, 0);
+            root.AttachChild(child);
+            child.AttachChild(grandchild);
+            foreach (var node in new[] { root, child, grandchild })
+                node.Update();
+
+            Vector3 Expected(SceneGraph.SceneObject node, SceneGraph.SceneObject parent) => (node.Local.Matrix * parent.World.Matrix).Translation;
+            Assert.True(Vector3.Distance(Expected(child, root), child.World.Translation) < 0.01f);
+            Assert.True(Vector3.Distance(Expected(grandchild, child), grandchild.World.Translation) < 0.01f);
+        }
+
+        [Fact]
+        public void AHeldTiltRestsAtItsAngle()
+        {
+            Level1 level = QuietLevel();
+            Component tilt = level.Boss.GetComponent(CmpType.TILT_ON_MOVE);
+            Quaternion original = Quaternion.Normalize(GameDriver.Field<Quaternion>(tilt, "_originalRot"));
+            level.Boss.ProcessMessage(new MsgMovement(MsgType.MOVE_LEFT));
+            _driver.Frames(10);
+            Quaternion held = Quaternion.Normalize(level.Boss.Rotation);
+            float angle = 2 * System.MathF.Acos(System.Math.Min(1, System.Math.Abs(Quaternion.Dot(original, held))));
+            Assert.Equal(0.5235988f, angle, 3);
         }
 
         [Fact]

@@ -119,17 +119,22 @@ namespace Aether.Tests
         }
 
         [Fact]
-        public void F3TogglesMuteOncePerPress()
+        public void F3TogglesMuteOncePerPressAndUnmutingRestartsStoppedMusic()
         {
+            // The level's music is stopped when the menu replaces it.
+            _driver.Game.Music.Mute = false;
+            _driver.Start(new Level1(_driver.Game));
             _driver.Start(new MainMenu(_driver.Game));
-            bool muted = _driver.Game.Music.Mute;
+            Assert.True(_driver.Game.Music.Cue.IsStopped);
             _driver.Hold(Keys.F3);
             _driver.Frames(4);
             _driver.Release(Keys.F3);
             _driver.Frames(1);
-            Assert.Equal(!muted, _driver.Game.Music.Mute);
+            Assert.True(_driver.Game.Music.Mute);
             _driver.Press(Keys.F3);
-            Assert.Equal(muted, _driver.Game.Music.Mute);
+            Assert.False(_driver.Game.Music.Mute);
+            Assert.Equal("musicloop", _driver.Game.Music.Cue.Name);
+            Assert.True(_driver.Game.Music.Cue.IsPlaying);
         }
 
         private class RecordingState : GameState
