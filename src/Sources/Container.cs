@@ -10,7 +10,7 @@ namespace Aether.Sources
 {
     public static class Container
     {
-        // --- 1. Fluent ライト テーマ カラーパレット ---
+        // --- Fluent ライト テーマ カラーパレット ---
         public static readonly Color BgWindow = Color.FromArgb(243, 243, 243);
         public static readonly Color BgCard = Color.White;
         public static readonly Color BgHover = Color.FromArgb(234, 234, 234);
@@ -25,7 +25,7 @@ namespace Aether.Sources
         // アイコンフォルダのフルパス（EXEと同階層の sources/_index）
         private static readonly string IconDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sources", "_index");
 
-        // --- 2. SVGアイコン読込・着色 ---
+        // --- SVGアイコン読込・着色 ---
         public static Image? LoadSvgIcon(string fileName, int size = 18, Color? tintColor = null)
         {
             // Any failure returns null. Callers then show no icon, and the nav button shows a
@@ -94,7 +94,7 @@ namespace Aether.Sources
             catch { return null; }
         }
 
-        // --- 3. 専用ファクトリメソッド ---
+        // --- 専用ファクトリメソッド ---
 
         // アカウント アバター（Panel真円描画）
         public static Panel CreateRoundAvatar(int diameter)

@@ -33,11 +33,11 @@ public class FormContainer : Form
 		_updater = new UpdateService("https://example.com/version.json");
 		Text = _appName + " - 設定";
 		Icon = LoadAppIcon();
-		base.Size = new Size(1280, 780);
+		Size = new Size(1280, 780);
 		MinimumSize = new Size(960, 620);
-		base.StartPosition = FormStartPosition.CenterScreen;
+		StartPosition = FormStartPosition.CenterScreen;
 		BackColor = Sources.Container.BgWindow;
-		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		FlowLayoutPanel sidebar = new FlowLayoutPanel
 		{
 			Dock = DockStyle.Left,
 			Width = 264,
@@ -46,12 +46,12 @@ public class FormContainer : Form
 			Padding = new Padding(6, 10, 6, 12),
 			BackColor = Sources.Container.BgWindow
 		};
-		Image image = Sources.Container.LoadSvgIcon("back.svg", 14, Sources.Container.TextPrimary);
+		Image backIcon = Sources.Container.LoadSvgIcon("back.svg", 14, Sources.Container.TextPrimary);
 
-		Button button = new Button
+		Button backButton = new Button
 		{
-			Text = ((image != null) ? "     設定" : "←   設定"),
-			Image = image,
+			Text = backIcon != null ? "     設定" : "←   設定",
+			Image = backIcon,
 			ImageAlign = ContentAlignment.MiddleLeft,
 			Padding = new Padding(8, 0, 0, 0),
 			Width = 120,
@@ -64,20 +64,20 @@ public class FormContainer : Form
 			Margin = new Padding(8, 0, 8, 12),
 			Cursor = Cursors.Hand
 		};
-		button.FlatAppearance.BorderSize = 0;
-		button.FlatAppearance.MouseOverBackColor = Sources.Container.BgHover;
-		ApplyRoundedHover(button, 10, 1.04f);
-		flowLayoutPanel.Controls.Add(button);
+		backButton.FlatAppearance.BorderSize = 0;
+		backButton.FlatAppearance.MouseOverBackColor = Sources.Container.BgHover;
+		ApplyRoundedHover(backButton, 10, 1.04f);
+		sidebar.Controls.Add(backButton);
 		LocalAccount localAccount = AuthLoader.Load();
-		Panel panel = new Panel
+		Panel profilePanel = new Panel
 		{
 			Width = 248,
 			Height = 54,
 			Margin = new Padding(8, 0, 8, 12),
 			Cursor = Cursors.Hand
 		};
-		Panel panel2 = Sources.Container.CreateRoundAvatar(44);
-		panel2.Location = new Point(4, 5);
+		Panel avatar = Sources.Container.CreateRoundAvatar(44);
+		avatar.Location = new Point(4, 5);
 		_sidebarUserLabel = new Label
 		{
 			Text = localAccount.Username + "\nローカル アカウント",
@@ -86,25 +86,24 @@ public class FormContainer : Form
 			AutoSize = true,
 			Location = new Point(56, 10)
 		};
-		panel.Controls.Add(panel2);
-		panel.Controls.Add(_sidebarUserLabel);
-		flowLayoutPanel.Controls.Add(panel);
-		Panel panel3 = new Panel
+		profilePanel.Controls.Add(avatar);
+		profilePanel.Controls.Add(_sidebarUserLabel);
+		sidebar.Controls.Add(profilePanel);
+		Panel searchWrap = new Panel
 		{
 			Width = 240,
 			Height = 34,
 			BackColor = Sources.Container.BgSearch,
 			Margin = new Padding(10, 0, 10, 12)
 		};
-		Panel searchWrap = panel3;
-		panel3.Paint += delegate(object? s, PaintEventArgs e)
+		searchWrap.Paint += delegate(object? s, PaintEventArgs e)
 		{
 			e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 			using GraphicsPath path = CreateRoundPath(new Rectangle(0, 0, searchWrap.Width - 1, searchWrap.Height - 1), 16);
 			using Pen pen = new Pen(Sources.Container.BorderCard);
 			e.Graphics.DrawPath(pen, path);
 		};
-		TextBox textBox = new TextBox
+		TextBox searchBox = new TextBox
 		{
 			PlaceholderText = "設定の検索",
 			BorderStyle = BorderStyle.None,
@@ -114,61 +113,61 @@ public class FormContainer : Form
 			ForeColor = Sources.Container.TextPrimary,
 			Font = new Font("Yu Gothic UI", 9f)
 		};
-		PictureBox pictureBox = new PictureBox
+		PictureBox searchIcon = new PictureBox
 		{
 			Size = new Size(16, 16),
 			SizeMode = PictureBoxSizeMode.Zoom,
 			Image = Sources.Container.LoadSvgIcon("search.svg", 16, Sources.Container.TextSecondary),
 			Location = new Point(216, 9)
 		};
-		searchWrap.Controls.Add(textBox);
-		searchWrap.Controls.Add(pictureBox);
+		searchWrap.Controls.Add(searchBox);
+		searchWrap.Controls.Add(searchIcon);
 		ApplyRoundedHover(searchWrap, 16, 1.02f);
-		flowLayoutPanel.Controls.Add(searchWrap);
-		AddNavItem(flowLayoutPanel, "System.svg", "システム", delegate
+		sidebar.Controls.Add(searchWrap);
+		AddNavItem(sidebar, "System.svg", "システム", delegate
 		{
-			ShowSimpleSection("システム", "System.svg", $"OS: {Environment.OSVersion}\n{_appName} バージョン: {"1.0.0"}");
+			ShowSimpleSection("システム", "System.svg", $"OS: {Environment.OSVersion}\n{_appName} バージョン: {UpdateService.CurrentVersion}");
 		});
-		AddNavItem(flowLayoutPanel, "network.svg", "ネットワークとインターネット", delegate
+		AddNavItem(sidebar, "network.svg", "ネットワークとインターネット", delegate
 		{
 			ShowSimpleSection("ネットワークとインターネット", "network.svg", "プロキシ、DNS、セキュリティで保護された接続");
 		});
-		AddNavItem(flowLayoutPanel, "kojinyousettings.svg", "個人用設定", delegate
+		AddNavItem(sidebar, "kojinyousettings.svg", "個人用設定", delegate
 		{
 			ShowSimpleSection("個人用設定", "kojinyousettings.svg", "テーマ、新しいタブのレイアウト、アクセント カラー");
 		});
-		AddNavItem(flowLayoutPanel, "apps.svg", "アプリ", delegate
+		AddNavItem(sidebar, "apps.svg", "アプリ", delegate
 		{
 			ShowSimpleSection("アプリ", "apps.svg", "既定のブラウザー設定と拡張機能");
 		});
-		int accountIndex = AddNavItem(flowLayoutPanel, "account.svg", "アカウント", delegate
+		int accountIndex = AddNavItem(sidebar, "account.svg", "アカウント", delegate
 		{
 			ShowAccountView();
 		});
-		AddNavItem(flowLayoutPanel, "clockandlanguage.svg", "時刻と言語", delegate
+		AddNavItem(sidebar, "clockandlanguage.svg", "時刻と言語", delegate
 		{
 			ShowSimpleSection("時刻と言語", "clockandlanguage.svg", "表示言語、スペル チェック、翻訳設定");
 		});
-		AddNavItem(flowLayoutPanel, "games.svg", "ゲーム", delegate
+		AddNavItem(sidebar, "games.svg", "ゲーム", delegate
 		{
 			ShowSimpleSection("ゲーム", "games.svg", "リソース セーバーとゲーム パフォーマンス最適化");
 		});
-		AddNavItem(flowLayoutPanel, "Privacy.svg", "プライバシーとセキュリティ", delegate
+		AddNavItem(sidebar, "Privacy.svg", "プライバシーとセキュリティ", delegate
 		{
 			ShowSimpleSection("プライバシーとセキュリティ", "Privacy.svg", "トラッキング防止、Cookie、サイトごとのアクセス許可");
 		});
-		int updateIndex = AddNavItem(flowLayoutPanel, "update.svg", _appName + " Update", delegate
+		int updateIndex = AddNavItem(sidebar, "update.svg", _appName + " Update", delegate
 		{
 			ShowUpdateView();
 		});
 		// The back button and the profile panel also move the sidebar highlight, so it stays in
 		// step with the page being shown.
-		button.Click += delegate
+		backButton.Click += delegate
 		{
 			SelectNav(updateIndex);
 			ShowUpdateView();
 		};
-		panel.Click += delegate
+		profilePanel.Click += delegate
 		{
 			SelectNav(accountIndex);
 			ShowAccountView();
@@ -194,8 +193,8 @@ public class FormContainer : Form
 		// Docking runs from the last-added control back to the first. The sidebar is added last,
 		// so it claims its left strip first, and the Fill panel then takes only what is left.
 		// Swapping these two lines would put the content under the sidebar.
-		base.Controls.Add(_contentArea);
-		base.Controls.Add(flowLayoutPanel);
+		Controls.Add(_contentArea);
+		Controls.Add(sidebar);
 		SelectNav(updateIndex);
 		ShowUpdateView();
 		CenterContentHost();
@@ -252,16 +251,16 @@ public class FormContainer : Form
 	{
 		// The index is taken before the selector is added, so it equals the selector's position.
 		// The click closure captures this copy, not the changing Count.
-		int num = _navSelectors.Count;
+		int index = _navSelectors.Count;
 		Button btn = Sources.Container.CreateNavButton(svgFileName, label, delegate
 		{
-			SelectNav(num);
+			SelectNav(index);
 			onOpen();
 		}, out var selector);
 		_navSelectors.Add(selector);
 		ApplyRoundedHover(btn);
 		sidebar.Controls.Add(btn);
-		return num;
+		return index;
 	}
 
 	private void SelectNav(int activeIndex)
@@ -276,14 +275,14 @@ public class FormContainer : Form
 	{
 		// Every page is rebuilt from scratch. The previous page is disposed, not kept.
 		ClearPage();
-		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		FlowLayoutPanel page = new FlowLayoutPanel
 		{
 			Width = 800,
 			AutoSize = true,
 			FlowDirection = FlowDirection.TopDown,
 			WrapContents = false
 		};
-		flowLayoutPanel.Controls.Add(new Label
+		page.Controls.Add(new Label
 		{
 			Text = _appName + " Update",
 			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
@@ -291,7 +290,7 @@ public class FormContainer : Form
 			AutoSize = true,
 			Margin = new Padding(0, 0, 0, 26)
 		});
-		Panel panel = new Panel
+		Panel statusPanel = new Panel
 		{
 			Width = 800,
 			Height = 76,
@@ -350,10 +349,10 @@ public class FormContainer : Form
 		};
 		actionBtn = Sources.Container.CreatePrimaryButton("更新プログラムのチェック", async delegate(object? s, EventArgs e)
 		{
-			Button obj = (Button)s;
+			Button button = (Button)s;
 			// The button's text doubles as its state. These strings must match the ones set in
 			// applyPauseState exactly, or a resume click is treated as a check.
-			if (obj.Text == "更新の再開")
+			if (button.Text == "更新の再開")
 			{
 				if (pauseCombo != null && pauseCombo.Items.Count > 0)
 				{
@@ -362,12 +361,12 @@ public class FormContainer : Form
 					// is missing.
 					pauseCombo.SelectedIndex = pauseCombo.Items.Count - 1;
 				}
-				applyPauseState(arg1: false, null);
+				applyPauseState(false, null);
 			}
 			else
 			{
 				// The button is hidden while a check runs so it cannot start a second one.
-				obj.Visible = false;
+				button.Visible = false;
 				statusTitle.Text = "更新プログラムを確認しています...";
 				statusSub.Text = "";
 				// The check starts before the delay, so both run at the same time. The "checking"
@@ -381,28 +380,28 @@ public class FormContainer : Form
 				{
 					statusTitle.Text = "新しいバージョン (" + result.Manifest.version + ") が利用可能です";
 					statusSub.Text = result.Manifest.notes;
-					obj.Text = "今すぐダウンロードして更新";
-					obj.Visible = true;
-					obj.Enabled = true;
+					button.Text = "今すぐダウンロードして更新";
+					button.Visible = true;
+					button.Enabled = true;
 				}
 				else
 				{
 					statusTitle.Text = "最新の状態です";
 					statusSub.Text = $"最終チェック日時: 今日、{DateTime.Now:HH:mm}";
-					obj.Text = "更新プログラムのチェック";
-					obj.Visible = true;
-					obj.Enabled = true;
+					button.Text = "更新プログラムのチェック";
+					button.Visible = true;
+					button.Enabled = true;
 				}
 			}
 		}, 175);
 		actionBtn.Location = new Point(625, 18);
 		ApplyRoundedHover(actionBtn, 16, 1.05f);
-		panel.Controls.Add(statusIcon);
-		panel.Controls.Add(statusTitle);
-		panel.Controls.Add(statusSub);
-		panel.Controls.Add(actionBtn);
-		flowLayoutPanel.Controls.Add(panel);
-		flowLayoutPanel.Controls.Add(new Label
+		statusPanel.Controls.Add(statusIcon);
+		statusPanel.Controls.Add(statusTitle);
+		statusPanel.Controls.Add(statusSub);
+		statusPanel.Controls.Add(actionBtn);
+		page.Controls.Add(statusPanel);
+		page.Controls.Add(new Label
 		{
 			Text = "その他のオプション",
 			Font = new Font("Yu Gothic UI", 10f, FontStyle.Bold),
@@ -411,9 +410,9 @@ public class FormContainer : Form
 			Margin = new Padding(0, 0, 0, 10)
 		});
 		Panel toggle = Sources.Container.CreatePillToggle(initialState: true);
-		Panel control = Sources.Container.CreateSettingCard("利用可能になったらすぐに最新の更新プログラムを入手する", "セキュリティ以外の最新の更新プログラム、修正、機能強化がロールアウトされたら、いち早く入手しましょう。", toggle, 800, 68, "update.svg");
-		ApplyRoundedHover(control, 14, 1.015f);
-		flowLayoutPanel.Controls.Add(control);
+		Panel autoUpdateCard = Sources.Container.CreateSettingCard("利用可能になったらすぐに最新の更新プログラムを入手する", "セキュリティ以外の最新の更新プログラム、修正、機能強化がロールアウトされたら、いち早く入手しましょう。", toggle, 800, 68, "update.svg");
+		ApplyRoundedHover(autoUpdateCard, 14, 1.015f);
+		page.Controls.Add(autoUpdateCard);
 		pauseCombo = new ComboBox
 		{
 			Width = 155,
@@ -431,67 +430,67 @@ public class FormContainer : Form
 			// other index, including the last item, resumes updates.
 			if (pauseCombo.SelectedIndex == 0)
 			{
-				applyPauseState(arg1: true, DateTime.Now.AddDays(7.0).ToString("yyyy/MM/dd"));
+				applyPauseState(true, DateTime.Now.AddDays(7).ToString("yyyy/MM/dd"));
 			}
 			else if (pauseCombo.SelectedIndex == 1)
 			{
-				applyPauseState(arg1: true, DateTime.Now.AddDays(14.0).ToString("yyyy/MM/dd"));
+				applyPauseState(true, DateTime.Now.AddDays(14).ToString("yyyy/MM/dd"));
 			}
 			else if (pauseCombo.SelectedIndex == 2)
 			{
-				applyPauseState(arg1: true, DateTime.Now.AddDays(21.0).ToString("yyyy/MM/dd"));
+				applyPauseState(true, DateTime.Now.AddDays(21).ToString("yyyy/MM/dd"));
 			}
 			else
 			{
-				applyPauseState(arg1: false, null);
+				applyPauseState(false, null);
 			}
 		};
-		Panel control2 = Sources.Container.CreateSettingCard("更新の一時停止", "", pauseCombo, 800, 54, "update-disabled.svg");
-		ApplyRoundedHover(control2, 14, 1.015f);
-		flowLayoutPanel.Controls.Add(control2);
-		Label label = new Label
+		Panel pauseCard = Sources.Container.CreateSettingCard("更新の一時停止", "", pauseCombo, 800, 54, "update-disabled.svg");
+		ApplyRoundedHover(pauseCard, 14, 1.015f);
+		page.Controls.Add(pauseCard);
+		Label historyArrow = new Label
 		{
 			Text = ">",
 			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true,
 			Cursor = Cursors.Hand
 		};
-		Panel control3 = Sources.Container.CreateSettingCard("更新の履歴", "", label, 800, 52, "clockandlanguage.svg");
-		control3.Cursor = Cursors.Hand;
+		Panel historyCard = Sources.Container.CreateSettingCard("更新の履歴", "", historyArrow, 800, 52, "clockandlanguage.svg");
+		historyCard.Cursor = Cursors.Hand;
 		// The label takes its own clicks, so the card and the arrow both need the handler.
-		control3.Click += delegate
+		historyCard.Click += delegate
 		{
 			ShowUpdateHistoryView();
 		};
-		label.Click += delegate
+		historyArrow.Click += delegate
 		{
 			ShowUpdateHistoryView();
 		};
-		ApplyRoundedHover(control3, 14, 1.015f);
-		flowLayoutPanel.Controls.Add(control3);
-		Panel control4 = Sources.Container.CreateSettingCard("詳細オプション", "配信の最適化、オプションの更新プログラム、その他の更新設定", new Label
+		ApplyRoundedHover(historyCard, 14, 1.015f);
+		page.Controls.Add(historyCard);
+		Panel advancedCard = Sources.Container.CreateSettingCard("詳細オプション", "配信の最適化、オプションの更新プログラム、その他の更新設定", new Label
 		{
 			Text = ">",
 			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true
 		}, 800, 68, "System.svg");
-		ApplyRoundedHover(control4, 14, 1.015f);
-		flowLayoutPanel.Controls.Add(control4);
-		_centerHost.Controls.Add(flowLayoutPanel);
+		ApplyRoundedHover(advancedCard, 14, 1.015f);
+		page.Controls.Add(advancedCard);
+		_centerHost.Controls.Add(page);
 		CenterContentHost();
 	}
 
 	private void ShowUpdateHistoryView()
 	{
 		ClearPage();
-		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		FlowLayoutPanel page = new FlowLayoutPanel
 		{
 			Width = 800,
 			AutoSize = true,
 			FlowDirection = FlowDirection.TopDown,
 			WrapContents = false
 		};
-		Button button = new Button
+		Button backButton = new Button
 		{
 			Text = "← " + _appName + " Update に戻る",
 			AutoSize = true,
@@ -501,14 +500,14 @@ public class FormContainer : Form
 			Cursor = Cursors.Hand,
 			Margin = new Padding(0, 0, 0, 8)
 		};
-		button.FlatAppearance.BorderSize = 0;
-		button.Click += delegate
+		backButton.FlatAppearance.BorderSize = 0;
+		backButton.Click += delegate
 		{
 			ShowUpdateView();
 		};
-		ApplyRoundedHover(button, 10, 1.04f);
-		flowLayoutPanel.Controls.Add(button);
-		flowLayoutPanel.Controls.Add(new Label
+		ApplyRoundedHover(backButton, 10, 1.04f);
+		page.Controls.Add(backButton);
+		page.Controls.Add(new Label
 		{
 			Text = _appName + " Update > 更新の履歴",
 			Font = new Font("Yu Gothic UI", 20f, FontStyle.Bold),
@@ -516,29 +515,29 @@ public class FormContainer : Form
 			AutoSize = true,
 			Margin = new Padding(0, 0, 0, 20)
 		});
-		Panel control = Sources.Container.CreateSettingCard("バージョン 1.0.0 初期リリース", "ローカルアカウント認証と自動アップデート基盤を搭載", new Label
+		Panel releaseCard = Sources.Container.CreateSettingCard("バージョン 1.0.0 初期リリース", "ローカルアカウント認証と自動アップデート基盤を搭載", new Label
 		{
 			Text = "インストール済み",
 			ForeColor = Sources.Container.TextSecondary,
 			AutoSize = true
 		}, 800, 68, "update.svg");
-		ApplyRoundedHover(control, 14, 1.015f);
-		flowLayoutPanel.Controls.Add(control);
-		_centerHost.Controls.Add(flowLayoutPanel);
+		ApplyRoundedHover(releaseCard, 14, 1.015f);
+		page.Controls.Add(releaseCard);
+		_centerHost.Controls.Add(page);
 		CenterContentHost();
 	}
 
 	private void ShowAccountView()
 	{
 		ClearPage();
-		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		FlowLayoutPanel page = new FlowLayoutPanel
 		{
 			Width = 800,
 			AutoSize = true,
 			FlowDirection = FlowDirection.TopDown,
 			WrapContents = false
 		};
-		flowLayoutPanel.Controls.Add(new Label
+		page.Controls.Add(new Label
 		{
 			Text = "アカウント",
 			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
@@ -548,14 +547,14 @@ public class FormContainer : Form
 		});
 		// The account is reloaded every time the page opens, so it shows what was last saved.
 		LocalAccount localAccount = AuthLoader.Load();
-		Panel panel = new Panel
+		Panel heroPanel = new Panel
 		{
 			Width = 800,
 			Height = 88,
 			Margin = new Padding(0, 0, 0, 18)
 		};
-		Panel panel2 = Sources.Container.CreateRoundAvatar(76);
-		panel2.Location = new Point(4, 6);
+		Panel avatar = Sources.Container.CreateRoundAvatar(76);
+		avatar.Location = new Point(4, 6);
 		Label lblHeroName = new Label
 		{
 			Text = localAccount.Username,
@@ -564,7 +563,7 @@ public class FormContainer : Form
 			AutoSize = true,
 			Location = new Point(96, 14)
 		};
-		Label label = new Label
+		Label lblHeroRole = new Label
 		{
 			Text = "ローカル アカウント\n管理者",
 			Font = new Font("Yu Gothic UI", 8.5f),
@@ -572,11 +571,11 @@ public class FormContainer : Form
 			AutoSize = true,
 			Location = new Point(96, 40)
 		};
-		panel.Controls.Add(panel2);
-		panel.Controls.Add(lblHeroName);
-		panel.Controls.Add(label);
-		flowLayoutPanel.Controls.Add(panel);
-		TextBox textBox = new TextBox
+		heroPanel.Controls.Add(avatar);
+		heroPanel.Controls.Add(lblHeroName);
+		heroPanel.Controls.Add(lblHeroRole);
+		page.Controls.Add(heroPanel);
+		TextBox userTxt = new TextBox
 		{
 			Text = localAccount.Username,
 			Width = 240,
@@ -589,39 +588,39 @@ public class FormContainer : Form
 			Width = 240,
 			Font = new Font("Yu Gothic UI", 9.5f)
 		};
-		Panel control = Sources.Container.CreateSettingCard("ユーザーの情報 (Username)", "ローカルアカウントの表示名を変更します", textBox, 800, 68, "account.svg");
-		ApplyRoundedHover(control, 14, 1.015f);
-		flowLayoutPanel.Controls.Add(control);
-		Panel control2 = Sources.Container.CreateSettingCard("サインイン オプション (Password)", "パスワードはSHA-256でハッシュ化してローカルに保存されます", passTxt, 800, 68, "Privacy.svg");
-		ApplyRoundedHover(control2, 14, 1.015f);
-		flowLayoutPanel.Controls.Add(control2);
-		Button button = Sources.Container.CreatePrimaryButton("アカウント情報を保存", delegate
+		Panel userCard = Sources.Container.CreateSettingCard("ユーザーの情報 (Username)", "ローカルアカウントの表示名を変更します", userTxt, 800, 68, "account.svg");
+		ApplyRoundedHover(userCard, 14, 1.015f);
+		page.Controls.Add(userCard);
+		Panel passwordCard = Sources.Container.CreateSettingCard("サインイン オプション (Password)", "パスワードはSHA-256でハッシュ化してローカルに保存されます", passTxt, 800, 68, "Privacy.svg");
+		ApplyRoundedHover(passwordCard, 14, 1.015f);
+		page.Controls.Add(passwordCard);
+		Button saveButton = Sources.Container.CreatePrimaryButton("アカウント情報を保存", delegate
 		{
 			// Both labels are updated only after Save returns. The sidebar text must keep the same
 			// two-line format the constructor uses.
-			AuthLoader.Save(textBox.Text, passTxt.Text);
-			lblHeroName.Text = textBox.Text;
-			_sidebarUserLabel.Text = textBox.Text + "\nローカル アカウント";
+			AuthLoader.Save(userTxt.Text, passTxt.Text);
+			lblHeroName.Text = userTxt.Text;
+			_sidebarUserLabel.Text = userTxt.Text + "\nローカル アカウント";
 			MessageBox.Show("ローカルアカウントを保存しました。", _appName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 		}, 185);
-		button.Margin = new Padding(0, 14, 0, 0);
-		ApplyRoundedHover(button, 16, 1.05f);
-		flowLayoutPanel.Controls.Add(button);
-		_centerHost.Controls.Add(flowLayoutPanel);
+		saveButton.Margin = new Padding(0, 14, 0, 0);
+		ApplyRoundedHover(saveButton, 16, 1.05f);
+		page.Controls.Add(saveButton);
+		_centerHost.Controls.Add(page);
 		CenterContentHost();
 	}
 
 	private void ShowSimpleSection(string title, string svgFileName, string detail)
 	{
 		ClearPage();
-		FlowLayoutPanel flowLayoutPanel = new FlowLayoutPanel
+		FlowLayoutPanel page = new FlowLayoutPanel
 		{
 			Width = 800,
 			AutoSize = true,
 			FlowDirection = FlowDirection.TopDown,
 			WrapContents = false
 		};
-		flowLayoutPanel.Controls.Add(new Label
+		page.Controls.Add(new Label
 		{
 			Text = title,
 			Font = new Font("Yu Gothic UI", 21f, FontStyle.Bold),
@@ -629,25 +628,25 @@ public class FormContainer : Form
 			AutoSize = true,
 			Margin = new Padding(0, 0, 0, 22)
 		});
-		Panel control = Sources.Container.CreateSettingCard(title, detail, null, 800, 68, svgFileName);
-		ApplyRoundedHover(control, 14, 1.015f);
-		flowLayoutPanel.Controls.Add(control);
-		_centerHost.Controls.Add(flowLayoutPanel);
+		Panel card = Sources.Container.CreateSettingCard(title, detail, null, 800, 68, svgFileName);
+		ApplyRoundedHover(card, 14, 1.015f);
+		page.Controls.Add(card);
+		_centerHost.Controls.Add(page);
 		CenterContentHost();
 	}
 
 	private static GraphicsPath CreateRoundPath(Rectangle rect, int radius)
 	{
-		GraphicsPath graphicsPath = new GraphicsPath();
+		GraphicsPath path = new GraphicsPath();
 		// Arc diameter is twice the radius, never below 2. For example, radius 16 gives 32 px
 		// corner arcs.
-		int num = Math.Max(2, radius * 2);
-		graphicsPath.AddArc(rect.X, rect.Y, num, num, 180f, 90f);
-		graphicsPath.AddArc(rect.Right - num, rect.Y, num, num, 270f, 90f);
-		graphicsPath.AddArc(rect.Right - num, rect.Bottom - num, num, num, 0f, 90f);
-		graphicsPath.AddArc(rect.X, rect.Bottom - num, num, num, 90f, 90f);
-		graphicsPath.CloseFigure();
-		return graphicsPath;
+		int diameter = Math.Max(2, radius * 2);
+		path.AddArc(rect.X, rect.Y, diameter, diameter, 180f, 90f);
+		path.AddArc(rect.Right - diameter, rect.Y, diameter, diameter, 270f, 90f);
+		path.AddArc(rect.Right - diameter, rect.Bottom - diameter, diameter, diameter, 0f, 90f);
+		path.AddArc(rect.X, rect.Bottom - diameter, diameter, diameter, 90f, 90f);
+		path.CloseFigure();
+		return path;
 	}
 
 	private static Icon LoadAppIcon()
@@ -699,10 +698,10 @@ public class FormContainer : Form
         {
 			// Each tick closes 35% of the remaining gap, then snaps to the target and stops once
 			// the gap is within 0.005. Going from 1 to 1.04 takes 5 ticks, about 75 ms.
-			float num = targetScale - scale;
-			if (Math.Abs(num) > 0.005f)
+			float gap = targetScale - scale;
+			if (Math.Abs(gap) > 0.005f)
 			{
-				scale += num * 0.35f;
+				scale += gap * 0.35f;
 				UpdateShape();
 				ctrl.Invalidate();
 			}
@@ -746,14 +745,13 @@ public class FormContainer : Form
 				int height = Math.Max(4, (int)Math.Round(baseBounds.Height * scale));
 				int x = (baseBounds.Width - width) / 2;
 				int y = (baseBounds.Height - height) / 2;
-				using (GraphicsPath graphicsPath = CreateRoundPath(new Rectangle(x + 1, y + 1, Math.Max(1, width - 3), Math.Max(1, height - 3)), Math.Max(4, (int)Math.Round(radius * scale))))
+				using (GraphicsPath path = CreateRoundPath(new Rectangle(x + 1, y + 1, Math.Max(1, width - 3), Math.Max(1, height - 3)), Math.Max(4, (int)Math.Round(radius * scale))))
 				{
 					using Pen pen = new Pen(accent, 2f);
-					e.Graphics.DrawPath(pen, graphicsPath);
+					e.Graphics.DrawPath(pen, path);
 				}
 			}
 		};
-        return;
         void UpdateShape()
         {
 	        // Controls that have not been laid out yet can report zero size. Building a path for
@@ -766,12 +764,12 @@ public class FormContainer : Form
 	        int height = Math.Max(4, (int)Math.Round(baseBounds.Height * scale));
 	        int x = (baseBounds.Width - width) / 2;
 	        int y = (baseBounds.Height - height) / 2;
-	        using GraphicsPath graphicsPath = CreateRoundPath(new Rectangle(x, y, width, height), Math.Max(4, (int)Math.Round(radius * scale)));
+	        using GraphicsPath path = CreateRoundPath(new Rectangle(x, y, width, height), Math.Max(4, (int)Math.Round(radius * scale)));
 	        // The new region is assigned before the old one is disposed, so the control never
 	        // holds a disposed region. Disposing the old one keeps each resize or hover tick from
 	        // leaving a GDI object behind.
 	        Region region = ctrl.Region;
-	        ctrl.Region = new Region(graphicsPath);
+	        ctrl.Region = new Region(path);
 	        if (region != null)
 	        {
 		        region.Dispose();
