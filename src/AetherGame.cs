@@ -313,14 +313,14 @@ namespace Aether
                             // Each literal field of ParameterUsages must share its name with a
                             // CustomEffect parameter; the flags of the parameters that a technique
                             // uses are combined into that technique's mask.
-                            foreach (var uf in typeof(ParameterUsages).GetFields())
+                            foreach (var field in typeof(ParameterUsages).GetFields())
                             {
-                                if (uf.IsLiteral)
+                                if (field.IsLiteral)
                                 {
-                                    EffectParameter param = CustomEffect.Parameters[uf.Name];
+                                    EffectParameter param = CustomEffect.Parameters[field.Name];
 
                                     if (technique.IsParameterUsed(param))
-                                        usage |= (ParameterUsages)uf.GetValue(null);
+                                        usage |= (ParameterUsages)field.GetValue(null);
                                 }
                             }
                             // The mask is cached per technique so drawing code can look up which
@@ -362,8 +362,7 @@ namespace Aether
             float sum = 0.0f;
             foreach (var weight in weights) 
             {
-                float current = weight;
-                sum += current;
+                sum += weight;
             }
 
             // Divides by the sum so the weights add up to 1 and a blur built from them keeps
@@ -678,7 +677,7 @@ namespace Aether
 	        _d3dDevice.SetRenderTarget(0, _motionBlurDRT.RenderTarget);
 	        // Cleared to opaque black before the blend; the effect reads the previous frame
 	        // through g_motTex, which is the other buffer.
-	        _d3dDevice.Clear(new Color(0, 0, 0, 255));
+	        _d3dDevice.Clear(Color.Black);
 	
 	        //Do the motion blur
 	        _HDREffect.CurrentTechnique = _HDREffect.Techniques["MotionBlur"];

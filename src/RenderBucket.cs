@@ -139,7 +139,7 @@ namespace Aether
 
 
                     // This updates World, and it has to run before World is read below.
-                    curRenderable.SetWorldAndRapeChildren();
+                    curRenderable.UpdateWorld();
 
                     Matrix world = curRenderable.World;
                     // The fourth column of the world matrix is used to carry the instance colour

@@ -31,9 +31,8 @@ namespace Aether
         public static Fade CreateFadeComponent()
         {
             Entity entity = Game.GameState.EntityManager.New();
-            HUDRenderable hudRenderable = (HUDRenderable)(entity.AddComponent<HUDRenderable>(CmpType.HUD_RENDERABLE));
-            Fade fade = entity.AddComponent<Fade>(CmpType.FADE);
-            return fade;
+            entity.AddComponent<HUDRenderable>(CmpType.HUD_RENDERABLE);
+            return entity.AddComponent<Fade>(CmpType.FADE);
         }
 
         #endregion
@@ -76,7 +75,7 @@ namespace Aether
 
             entity.AddComponent<SplineComponent>(CmpType.SPLINE);
             // Init player rotation
-            entity.Rotation *= Quaternion.CreateFromAxisAngle(Vector3.UnitZ, (float)Math.PI);
+            entity.Rotation *= Quaternion.CreateFromAxisAngle(Vector3.UnitZ, MathHelper.Pi);
 
 
             // Add bullet indicator
@@ -112,7 +111,7 @@ namespace Aether
             powerBar.Type = EntityType.POWER_BAR_BE_GREAT;
             PowerBar playerPowerBar = (PowerBar)(powerBar.AddComponent(CmpType.POWER_BAR_BE_GREAT, typeof(PowerBar)));
 
-            HUDRenderable powerBarRenderable = (HUDRenderable)(powerBar.AddComponent<HUDRenderable>(CmpType.HUD_RENDERABLE));
+            HUDRenderable powerBarRenderable = powerBar.AddComponent<HUDRenderable>(CmpType.HUD_RENDERABLE);
             powerBarRenderable.InitHUDRenderable("lifebar_animation");
             // Screen position counts from the bottom so the gauges stay 55 pixels above the lower
             // edge whatever the viewport height.
@@ -139,7 +138,7 @@ namespace Aether
             // The blue bar reads the red bar, so the red bar must be built first.
             playerBombBar.PowerBar = playerPowerBar;       // Assign red bar to the blue bar
 
-            powerBarRenderable = (HUDRenderable)(powerBar2.AddComponent<HUDRenderable>(CmpType.HUD_RENDERABLE));
+            powerBarRenderable = powerBar2.AddComponent<HUDRenderable>(CmpType.HUD_RENDERABLE);
             powerBarRenderable.InitHUDRenderable("lifebar_animation");
             powerBarRenderable.Position = new Vector2(576.0f, Game.Graphics.GraphicsDevice.Viewport.Height - 55);
             powerBarRenderable.Angle = MathHelper.ToRadians(-90.0f);
@@ -162,7 +161,7 @@ namespace Aether
             Entity playerPortrait = Game.GameState.EntityManager.New();
             InitSceneObjectComponent(playerPortrait, new Vector3(0.0f, 0.0f, 0.0f));
             playerPortrait.Type = EntityType.CHARACTER_PORTRAIT;
-            CharacterPortrait playerPortraitComponent = (CharacterPortrait)(playerPortrait.AddComponent<CharacterPortrait>(CmpType.CHARACTER_PORTRAIT));
+            CharacterPortrait playerPortraitComponent = playerPortrait.AddComponent<CharacterPortrait>(CmpType.CHARACTER_PORTRAIT);
             playerPortraitComponent.Initialize("witch_portrait_animation");
 
             HUDRenderable portrait = playerPortrait.AddComponent<HUDRenderable>(CmpType.HUD_RENDERABLE);
@@ -218,7 +217,7 @@ namespace Aether
             entity.AddComponent(CmpType.BOSS_DIE, typeof(BossDie));
             entity.AddComponent(CmpType.BOSS_LIVES, typeof(BossLives));
             // Init its rotation(face screen)
-            entity.Rotation *= Quaternion.CreateFromAxisAngle(new Vector3(0.0f, 1.0f, 0.0f), (float)Math.PI);
+            entity.Rotation *= Quaternion.CreateFromAxisAngle(new Vector3(0.0f, 1.0f, 0.0f), MathHelper.Pi);
 
             entity.Rotation *= Quaternion.CreateFromAxisAngle(new Vector3(1.0f, 0.0f, 0.0f), 0.5235988f);       // Tilting
 
@@ -414,26 +413,24 @@ namespace Aether
         /// </summary>
         public static BoundingSphere CreateBoundingSphere(Vector3[] points)
         {
-            Vector3[] vectors = points;
             Vector3 acc = Vector3.Zero;
 
-            foreach (Vector3 p in vectors)
+            foreach (Vector3 p in points)
             {
                 acc = acc + p;
             }
 
-            acc /= vectors.Length;
+            acc /= points.Length;
 
             Vector3 linearOffset =  Vector3.Zero;
-            foreach (Vector3 p in vectors)
+            foreach (Vector3 p in points)
             {
                 linearOffset.X = Math.Max(linearOffset.X, Math.Abs(acc.X - p.X));
                 linearOffset.Y = Math.Max(linearOffset.Y, Math.Abs(acc.Y - p.Y));
                 linearOffset.Z = Math.Max(linearOffset.Z, Math.Abs(acc.Z - p.Z));
             }
 
-            BoundingSphere bs = new BoundingSphere(acc, linearOffset.Length());
-            return bs;
+            return new BoundingSphere(acc, linearOffset.Length());
         }
 
 
@@ -626,14 +623,11 @@ namespace Aether
 
             HUDRenderable bar = (HUDRenderable)(entity.AddComponent(CmpType.HUD_RENDERABLE, typeof(HUDRenderable)));
             bar.InitHUDRenderable("blackPixel");
-            int viewportWidth = Game._miniViewport.Width;
-            int viewportHeight = Game._miniViewport.Height;
 
-            Rectangle r = new Rectangle(0, 0, 420, 500);
-            bar.Rectangle = r;
+            bar.Rectangle = new Rectangle(0, 0, 420, 500);
             bar.Origin = Vector2.Zero;
             // White at alpha 127, about half opaque.
-            bar.Color = new Color((byte)(255), (byte)(255), (byte)(255), (byte)(127));
+            bar.Color = new Color(255, 255, 255, 127);
             bar.Position = new Vector2(70, 50);
 
 

@@ -395,15 +395,15 @@ namespace Aether.Components
 
 			if (changeYaw != 0.0f)
 			{
-				Matrix _yawRotation = Matrix.CreateFromAxisAngle(up, MathHelper.ToRadians(changeYaw));
-				dir = Vector3.Transform(dir, _yawRotation);
+				Matrix yawRotation = Matrix.CreateFromAxisAngle(up, MathHelper.ToRadians(changeYaw));
+				dir = Vector3.Transform(dir, yawRotation);
 			}
 
 			if (changePitch != 0.0f)
 			{
 				cross = Vector3.Cross(dir, up);
-				Matrix _pitchRotatrion = Matrix.CreateFromAxisAngle(cross, MathHelper.ToRadians(changePitch));
-				dir = Vector3.Transform(dir, _pitchRotatrion);
+				Matrix pitchRotation = Matrix.CreateFromAxisAngle(cross, MathHelper.ToRadians(changePitch));
+				dir = Vector3.Transform(dir, pitchRotation);
 			}
 
 			// The up vector is always reset to world Z, whatever up was derived above. Free-flying

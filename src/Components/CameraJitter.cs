@@ -31,12 +31,12 @@ namespace Aether.Components
         /// Primes both counters at their limits. Until PrepareForJitter resets the elapsed time to
         /// 0, Update ends at once, and the first shaking frame picks a new direction right away.
         /// </summary>
-        public void SetJitter(float gitterSpeed, float directionSwitchTime, float gitterTimeDuration)
+        public void SetJitter(float jitterSpeed, float directionSwitchTime, float jitterTimeDuration)
         {
-            _jitterSpeed = gitterSpeed;
+            _jitterSpeed = jitterSpeed;
             
             _currentDirectionTime = _directionSwitchTime = directionSwitchTime;
-            _jitterCurTime = _jitterTimeDuration = gitterTimeDuration;
+            _jitterCurTime = _jitterTimeDuration = jitterTimeDuration;
         }
 
         public override void Update()

@@ -94,8 +94,8 @@ namespace Aether.Components
             Microsoft.Xna.Framework.Vector2 newScale;
             // Forces the bar to 10 pixels high and sets its width from screen width ×
             // displayed/max. Example: width 800 at half health gives 400 pixels.
-            newScale.Y = 10 / (float)_frameHeight;
-            newScale.X = _currWidth / (float)_frameWidth;
+            newScale.Y = 10 / _frameHeight;
+            newScale.X = _currWidth / _frameWidth;
 
             ((HUDRenderable)Owner.GetComponent(CmpType.HUD_RENDERABLE)).Scale = newScale;
         }

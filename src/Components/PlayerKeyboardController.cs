@@ -35,7 +35,6 @@ namespace Aether.Components
             base.Update();
 
             KeyboardState keyboardState = Keyboard.GetState();
-            KeyboardState prevKeyboardState = Game._prevKeyboardState;
 
             //  Must do this before checking for new input
             if (keyboardState.IsKeyDown(Keys.S) && !Game._prevKeyboardState.IsKeyDown(Keys.S) || 

@@ -93,8 +93,7 @@ namespace Aether.Components
         {
             base.ProcessMessage(msg);
 
-            MsgType msgType = msg.Type;
-            switch (msgType)
+            switch (msg.Type)
             {
                 case MsgType.SHOOT:
                     switch (_powerLevel)

@@ -26,12 +26,12 @@ namespace Aether.Components
         /// Durations are counted in Update calls, not seconds. Because the direction timer starts
         /// full, a direction is chosen on the first update.
         /// </summary>
-        public void InitRandomJitter(float gitterSpeed, float directionSwitchTime, float gitterTimeDuration)
+        public void InitRandomJitter(float jitterSpeed, float directionSwitchTime, float jitterTimeDuration)
         {
             _originalPosition = Owner.SceneObject.Local.Translation;
-            _jitterSpeed = gitterSpeed;
+            _jitterSpeed = jitterSpeed;
             _currentDirectionTime = _directionSwitchTime = directionSwitchTime;
-            _jitterTimeDuration = gitterTimeDuration;
+            _jitterTimeDuration = jitterTimeDuration;
         }
 
         public override bool IsActive

@@ -66,8 +66,6 @@ namespace Aether.Components
 			_prevBulletAngle = 0;
 			_prevBulletSpeed = 0;
 			_frameCounter = 0;
-			
-			_frameCounter = 0;
 
 			for (int i = 0; i < _actionStackList.Count; ++i)
 			{

@@ -45,7 +45,7 @@ namespace Aether.Components
             float z = 0;
             // Centres the grid on the owner's origin. Example: 4 rows with length 10 and scale 2
             // start at y = -40.
-            float y = -(float)numTileRows * TileLength * TileScale * 0.5f;
+            float y = -numTileRows * TileLength * TileScale * 0.5f;
             float xStart = TileLength * TileScale * 0.5f; // start
 
             
@@ -93,8 +93,7 @@ namespace Aether.Components
 
             // Only the bottom plane decides recycling, so the scroll is expected to run toward the
             // bottom of the view.
-            Plane p = _camera.Frustum.Bottom; ;
-            Plane fNear = _camera.Frustum.Near;
+            Plane p = _camera.Frustum.Bottom;
             
             float dist = (TileLength * 0.5f) * TileScale;
 
@@ -121,9 +120,9 @@ namespace Aether.Components
             if (needsToRecompute)
             {
                 // move tiles from first to last row
-                List<Entity> lastRowChaos = _tileQueue.Dequeue();
+                List<Entity> frontRow = _tileQueue.Dequeue();
 
-                foreach (Entity tile in lastRowChaos)
+                foreach (Entity tile in frontRow)
                 {
                     // Moving it forward by the full row count times the tile step puts it just
                     // behind the current last row. Example: 4 rows, length 10 and scale 2 give
@@ -133,7 +132,7 @@ namespace Aether.Components
                         tile.Position.Z);
                 }
 
-                _tileQueue.Enqueue(lastRowChaos);
+                _tileQueue.Enqueue(frontRow);
             }
 
         }

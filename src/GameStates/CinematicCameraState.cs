@@ -104,7 +104,7 @@ namespace Aether.GameStates
 			_magicCircle.Scale = new Vector3(30, 30, 30);
 			_magicCircle.Rotation = Quaternion.CreateFromAxisAngle(
 				Vector3.UnitY, MathHelper.ToRadians(180));
-			StaticModel model = (StaticModel)_magicCircle.AddComponent<StaticModel>(CmpType.RENDERABLE);
+			StaticModel model = _magicCircle.AddComponent<StaticModel>(CmpType.RENDERABLE);
 			model.SetModel("magicCircle", _defaultBucket);
 		}
 

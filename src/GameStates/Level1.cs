@@ -169,13 +169,11 @@ namespace Aether.GameStates
             Rotator rot = terrain.AddComponent<Rotator>(CmpType.ROTATOR);
             rot.SetRotation(Vector3.UnitY, rotSpeed);
 
-            byte b1;
             foreach (KeyValuePair<CustomModel.ModelPart, Material> pair in m._materialList)
             {
                 // The value 127 is half intensity, so ambient light on the terrain is mid grey,
                 // against black on the sky.
-                b1 = 127;
-                pair.Value.Ambient = new Color(b1, b1, b1);
+                pair.Value.Ambient = new Color(127, 127, 127);
             }
 
             _specialEntities.Add(terrain);

@@ -103,7 +103,7 @@ namespace Aether.Renderables
             _world = _owner.SceneObject.World.Matrix;
         }
 
-        public void SetWorldAndRapeChildren()
+        public void UpdateWorld()
         {
             _world = _owner.SceneObject.World.Matrix;
         }

@@ -854,7 +854,7 @@ namespace Aether.Scripts
             Action parent = Action.Default();
             // Each child steps 40 degrees, 9 times after the first shot at 0 degrees, giving 10
             // bullets across 360 degrees.
-            parent.Fire(childBullet, DirType.SEQUENCE, new Number(40), "greenBullet"); ;
+            parent.Fire(childBullet, DirType.SEQUENCE, new Number(40), "greenBullet");
             Action shootBullets = Action.Default();
             shootBullets.Fire(childBullet, DirType.ABSOLUTE, new Number(0), SpeedType.ABSOLUTE, 
                 new Number(100), "greenBullet");
@@ -1417,12 +1417,12 @@ namespace Aether.Scripts
             Action halfFirework = Firework(220, 20, 5, 60, "yellowBullet", halfFireworkColor);
             halfFirework.Sound("shot1");
             halfFirework.Wait(new Number(20));
-            Action burstTwoBullets = Action.Default(); ;
+            Action burstTwoBullets = Action.Default();
             burstTwoBullets.Repeat(halfFirework, new Number(4));
             Action fullFirework = Firework(0, 30, 12, 40, "greenBullet", fullFireworkColor);
             fullFirework.Sound("shot1");
             fullFirework.Wait(new Number(35));
-            Action explode = Action.Default(); ;
+            Action explode = Action.Default();
             explode.Repeat(fullFirework, new Number(2));
 
             Action bossFeast = Action.Default();
