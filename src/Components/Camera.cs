@@ -580,10 +580,10 @@ namespace Aether.Components
 
 			//Projection to world positions
 			//--------------------------------
-			Matrix temp = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), Game._miniViewport.AspectRatio, 1.0f, 100000.0f);
+			Matrix projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), Game._miniViewport.AspectRatio, 1.0f, 100000.0f);
 
 			Vector3 extents = new Vector3(Game.GraphicsDevice.Viewport.Width, Game.GraphicsDevice.Viewport.Height, 0.0f);
-			extents = Game.GraphicsDevice.Viewport.Unproject(extents, temp, View, Matrix.Identity);
+			extents = Game.GraphicsDevice.Viewport.Unproject(extents, projection, View, Matrix.Identity);
 
 			// The unprojected corner is scaled by its own depth. The 1.3 factor below widens the
 			// box by 30% past that area, and Z is left unbounded, so only X and Y limit shots.

@@ -66,14 +66,14 @@ namespace Aether.GameEntities
 		{
 			// Stores a clone, so the caller still owns the action it passed in and may recycle it
 			// separately.
-			_actionStack.Add((IActionComponent) (action.Clone() as Action) );
+			_actionStack.Add( action.Clone() as Action );
 		}
 
 		public void BackgroundEffect( BackgroundPostProcess bgpp )
 		{
 			BackgroundEffect effect = GameHandle.Game.GameState.BackgroundEffect.Get();
 			effect.Init( bgpp );
-			_actionStack.Add( effect as IActionComponent );
+			_actionStack.Add( effect );
 		}
 		
 		// Repeats an action 'times' amount of times
@@ -81,7 +81,7 @@ namespace Aether.GameEntities
 		{
 			Repeat repeat = GameHandle.Game.GameState.Repeat.Get();
 			repeat.Init( action, times, stackIndex );
-			_actionStack.Add( repeat as IActionComponent );
+			_actionStack.Add( repeat );
 		}
 
 		public void Repeat( Action action, float times, int stackIndex )
@@ -106,7 +106,7 @@ namespace Aether.GameEntities
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( entity, dirType, direction, speedType, speed );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( Entity entity, DirType dirType, Number direction )
@@ -151,63 +151,63 @@ namespace Aether.GameEntities
 			{
 				fire.Init( entity, DirType.AIM, new Number( 0.0f, 0.0f ), SpeedType.ABSOLUTE, new Number( 100.0f, 100.0f ) );
 			}
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( Bullet bullet, DirType dirType, Number direction, SpeedType speedType, Number speed )
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, dirType, direction, speedType, speed, bullet.ModelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( Bullet bullet, DirType dirType, Number direction, SpeedType speedType, Number speed, string modelName )
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, dirType, direction, speedType, speed, modelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( Bullet bullet, DirType dirType, Number direction )
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, dirType, direction, SpeedType.ABSOLUTE, bullet.Speed, bullet.ModelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 		
 		public void Fire( Bullet bullet, DirType dirType, Number direction, string modelName )
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, dirType, direction, SpeedType.ABSOLUTE, bullet.Speed, modelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( Bullet bullet, SpeedType speedType, Number speed )
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, bullet.DirType, bullet.Direction, speedType, speed, bullet.ModelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( Bullet bullet, SpeedType speedType, Number speed, string modelName )
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, bullet.DirType, bullet.Direction, speedType, speed, modelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( Bullet bullet )
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, bullet.DirType, bullet.Direction, bullet.SpeedType, bullet.Speed, bullet.ModelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( Bullet bullet, string modelName )
 		{
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, bullet.DirType, bullet.Direction, bullet.SpeedType, bullet.Speed, modelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 		}
 
 		public void Fire( DirType dirType, Number direction, SpeedType speedType, Number speed )
@@ -250,7 +250,7 @@ namespace Aether.GameEntities
 			bullet.Color = color;
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, dirType, direction, speedType, speed, bullet.ModelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 			bullet.Recycle();
 		}
 
@@ -260,7 +260,7 @@ namespace Aether.GameEntities
 			bullet.Color = color;
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, dirType, direction, speedType, speed, modelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 			bullet.Recycle();
 		}
 
@@ -270,7 +270,7 @@ namespace Aether.GameEntities
 			bullet.Color = color;
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, dirType, direction, bullet.SpeedType, bullet.Speed, bullet.ModelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 			bullet.Recycle();
 		}
 		
@@ -280,7 +280,7 @@ namespace Aether.GameEntities
 			bullet.Color = color;
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, dirType, direction, bullet.SpeedType, bullet.Speed, modelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 			bullet.Recycle();
 		}
 
@@ -290,7 +290,7 @@ namespace Aether.GameEntities
 			bullet.Color = color;
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, bullet.DirType, bullet.Direction, speedType, speed, bullet.ModelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 			bullet.Recycle();
 		}
 
@@ -300,7 +300,7 @@ namespace Aether.GameEntities
 			bullet.Color = color;
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, bullet.DirType, bullet.Direction, speedType, speed, modelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 			bullet.Recycle();
 		}
 
@@ -309,7 +309,7 @@ namespace Aether.GameEntities
 			Bullet bullet = Bullet.Default();
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, bullet.DirType, bullet.Direction, bullet.SpeedType, bullet.Speed, bullet.ModelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 			bullet.Recycle();
 		}
 
@@ -318,7 +318,7 @@ namespace Aether.GameEntities
 			Bullet bullet = Bullet.Default();
 			Fire fire = GameHandle.Game.GameState.Fire.Get();
 			fire.Init( bullet, bullet.DirType, bullet.Direction, bullet.SpeedType, bullet.Speed, modelName );
-			_actionStack.Add( fire as IActionComponent );
+			_actionStack.Add( fire );
 			bullet.Recycle();
 		}
 
@@ -331,7 +331,7 @@ namespace Aether.GameEntities
 		{
 			ChangeSpeed changeSpeed = GameHandle.Game.GameState.ChangeSpeed.Get();
 			changeSpeed.Init( speedType, speed, frames );
-			_actionStack.Add( changeSpeed as IActionComponent );
+			_actionStack.Add( changeSpeed );
 		}
 
 		// This action changes the direction that an entity is moving
@@ -341,7 +341,7 @@ namespace Aether.GameEntities
 			// A target number of -1 means no target; ChangeDirAt passes a real target and always
 			// uses absolute direction.
 			changeDir.Init( dirType, direction, frames, -1, resetDirection );
-			_actionStack.Add( changeDir as IActionComponent );
+			_actionStack.Add( changeDir );
 		}
 
 		public void ChangeDirection( DirType dirType, Number direction, Number frames )
@@ -358,7 +358,7 @@ namespace Aether.GameEntities
 		{
 			ChangeDirection changeDir = GameHandle.Game.GameState.ChangeDir.Get();
 			changeDir.Init( DirType.ABSOLUTE, direction, frames, targetNumber, resetDirection );
-			_actionStack.Add( changeDir as IActionComponent );
+			_actionStack.Add( changeDir );
 		}
 		
 		// This action causes an entitiy to accelerate
@@ -367,28 +367,28 @@ namespace Aether.GameEntities
 			Accel accel = GameHandle.Game.GameState.Accel.Get();
 			// Passing 0 frames for both axes is this overload's default.
 			accel.Init( horAccel, new Number(0.0f), verAccel, new Number(0.0f) );
-			_actionStack.Add( accel as IActionComponent );
+			_actionStack.Add( accel );
 		}
 
 		public void Accel( Number hAccel, Number hAccelFrames, Number vAccel, Number vAccelFrames)
 		{
 			Accel accel = GameHandle.Game.GameState.Accel.Get();
 			accel.Init( hAccel, hAccelFrames, vAccel, vAccelFrames );
-			_actionStack.Add( accel as IActionComponent );
+			_actionStack.Add( accel );
 		}
 
 		public void AccelH( Number hAccel, Number hAccelFrames )
 		{
 			Accel accel = GameHandle.Game.GameState.Accel.Get();
 			accel.Init( hAccel, hAccelFrames, new Number(0.0f), new Number(0.0f) );
-			_actionStack.Add( accel as IActionComponent );
+			_actionStack.Add( accel );
 		}
 
 		public void AccelV( Number vAccel, Number vAccelFrames )
 		{
 			Accel accel = GameHandle.Game.GameState.Accel.Get();
 			accel.Init( new Number(0.0f), new Number(0.0f), vAccel, vAccelFrames );
-			_actionStack.Add( accel as IActionComponent );
+			_actionStack.Add( accel );
 		}
 
 		// This action causes an entity to play one of their Animations
@@ -396,7 +396,7 @@ namespace Aether.GameEntities
 		{
 			Animation animation = GameHandle.Game.GameState.Animation.Get();
 			animation.Init( animationClipName, loopCount );
-			_actionStack.Add( animation as IActionComponent );
+			_actionStack.Add( animation );
 		}
 
 		// This action causes an entity to emit text to display on the screen
@@ -404,26 +404,26 @@ namespace Aether.GameEntities
 		{
 			Text text = GameHandle.Game.GameState.Text.Get();
 			text.Init( new TextString( theText, pos, color, size, displayTime ) );
-			_actionStack.Add( text as IActionComponent );
+			_actionStack.Add( text );
 		}
 
 		public void Vanish()
 		{
-			_actionStack.Add( GameHandle.Game.GameState.Vanish.Get() as IActionComponent );
+			_actionStack.Add( GameHandle.Game.GameState.Vanish.Get() );
 		}
 
 		public void Visible( bool isVisible )
 		{
 			Visible visible = GameHandle.Game.GameState.Visible.Get();
 			visible.Init( isVisible );
-			_actionStack.Add( visible as IActionComponent );
+			_actionStack.Add( visible );
 		}
 
 		public void Wait( Number frames )
 		{
 			Wait wait = GameHandle.Game.GameState.Wait.Get();
 			wait.Init( frames );
-			_actionStack.Add( wait as IActionComponent );
+			_actionStack.Add( wait );
 		}
 
 		public void Wait( float frames )
@@ -435,14 +435,14 @@ namespace Aether.GameEntities
 		{
 			BossHealth bossHealth = GameHandle.Game.GameState.BossHealth.Get();
 			bossHealth.Init( health );
-			_actionStack.Add( bossHealth as IActionComponent );
+			_actionStack.Add( bossHealth );
 		}
 
 		public void MoveTo( Number x, Number y, Number easeInOut, Number frames )
 		{
 			MoveTo moveTo = GameHandle.Game.GameState.MoveTo.Get();
 			moveTo.Init( x, y, easeInOut, frames );
-			_actionStack.Add( moveTo as IActionComponent );
+			_actionStack.Add( moveTo );
 		}
 		public void MoveTo( float x, float y, float easeInOut, float frames )
 		{
@@ -458,21 +458,21 @@ namespace Aether.GameEntities
 		{
 			MoveTo moveTo = GameHandle.Game.GameState.MoveTo.Get();
 			moveTo.Init( direction, distance, easeInOut, frames );
-			_actionStack.Add( moveTo as IActionComponent );
+			_actionStack.Add( moveTo );
 		}
 
 		public void Cinematic( Entity target )
 		{
 			Cinematic cinematic = GameHandle.Game.GameState.Cinematic.Get();
 			cinematic.Init( target );
-			_actionStack.Add( cinematic as IActionComponent );
+			_actionStack.Add( cinematic );
 		}
 
 		public void BossInvul( Number frames )
 		{
 			BossInvul bossInvul = GameHandle.Game.GameState.BossInvul.Get();
 			bossInvul.Init( frames );
-			_actionStack.Add( bossInvul as IActionComponent );
+			_actionStack.Add( bossInvul );
 		}
 		public void BossInvul( float frames )
 		{
@@ -483,7 +483,7 @@ namespace Aether.GameEntities
 		{
 			Sound sound = GameHandle.Game.GameState.Sound.Get();
 			sound.Init( soundName );
-			_actionStack.Add( sound as IActionComponent );
+			_actionStack.Add( sound );
 		}
 
 		/// <summary>

@@ -150,11 +150,9 @@ namespace Aether.GameEntities
 				Vector3 target = Util.GetPlayerPos();
 				Vector3 source = owner.Position;
 				Vector3 bulletToTarget = target - source;
-	            // Despite its name, this is the radius itself; it is squared on the comparison
-	            // line.
-	            float sqrRadius = _bullet.SafeCreate * bulletEntity.Physics.CollisionSphere.Radius;
+	            float radius = _bullet.SafeCreate * bulletEntity.Physics.CollisionSphere.Radius;
 	            float sqrDist = Vector3.Dot(bulletToTarget, bulletToTarget);
-	            if(sqrDist < (sqrRadius * sqrRadius))
+	            if(sqrDist < (radius * radius))
 	            {  
 	            	bulletEntity.Recycle(); 
 	            	return; 

@@ -298,7 +298,7 @@ namespace Aether.Renderables
 		/// <summary>
 		/// Sets the texture name.
 		/// </summary>
-		/// <param name="texName">The name of the name.</param>
+		/// <param name="texName">The name of the texture.</param>
 		public void SetTexture(string texName)
 		{
 			_texture = AetherGame.GetTexture(texName);
