@@ -62,7 +62,7 @@ namespace Aether
             _startPos = Owner.Position;
             // Screen fractions become pixels. For example, 0.5, 0.25 on an 800x600 viewport gives
             // pixel 400, 150.
-            _endPos = new Vector3((float)(xPos * Game.Graphics.GraphicsDevice.Viewport.Width), (float)(yPos * Game.Graphics.GraphicsDevice.Viewport.Height), 0);
+            _endPos = new Vector3(xPos * Game.Graphics.GraphicsDevice.Viewport.Width, yPos * Game.Graphics.GraphicsDevice.Viewport.Height, 0);
             Matrix proj = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), Game._miniViewport.AspectRatio, 1.0f, 100000.0f);
 
             Components.CameraJitter camJitter = Game.GameState.Player.GetComponent(Components.CmpType.CAMERA_JITTER) as Components.CameraJitter;
@@ -102,55 +102,53 @@ namespace Aether
                 // _curTime runs from 0 to 1 in steps of 1/_totalTime.
                 if (_curTime <= 1)
                 {
-                    float xDirection;
-                    //endian index
-                    float a = _easeInEaseOut;
+                    float stepSpeed;
+                    float ramp = _easeInEaseOut;
 
-                    //endian index2
-                    float a1 = 1 - a;
+                    float decelStart = 1 - ramp;
 
                     //Normalizing the speed
-                    float aa;
+                    float peakScale;
 
-                    // a is the fraction of the move spent speeding up and slowing down. aa scales
-                    // the peak speed; when a is 0 there is no ramp and aa is 1.
-                    if (a == 0)
+                    // ramp is the fraction of the move spent speeding up and slowing down.
+                    // peakScale scales the peak speed; when ramp is 0 it is 1.
+                    if (ramp == 0)
                     {
-                        aa = 1;
+                        peakScale = 1;
                     }
                     else
                     {
-                        aa = 2 / ((1 - a) + a1);
+                        peakScale = 2 / ((1 - ramp) + decelStart);
                     }
 
                     // acceleration zone
-                    if (_curTime <= a)
+                    if (_curTime <= ramp)
                     {
-                        if (a > 0)
+                        if (ramp > 0)
                         {
-                            // Speed ramps up linearly to aa * _speed by the time _curTime reaches
-                            // a.
-                            xDirection = aa * _speed * _curTime / a;
+                            // Speed ramps up linearly to peakScale * _speed by the time _curTime
+                            // reaches ramp.
+                            stepSpeed = peakScale * _speed * _curTime / ramp;
                         }
                         else
                         {
-                            xDirection = _speed;
+                            stepSpeed = _speed;
                         }
                     }
 
                     // deceleration zone
-                    else if (_curTime >= a1)
+                    else if (_curTime >= decelStart)
                     {
-                        // Speed falls linearly to zero as _curTime goes from a1 to 1.
-                        xDirection = aa * _speed * (1 - _curTime) / (1 - a1);
+                        // Speed falls linearly to zero as _curTime goes from decelStart to 1.
+                        stepSpeed = peakScale * _speed * (1 - _curTime) / (1 - decelStart);
                     }
 
                     //constant speed zone
                     else
                     {
-                        xDirection = aa * _speed;
+                        stepSpeed = peakScale * _speed;
                     }
-                    Owner.Physics.AddForce(_direction * xDirection);
+                    Owner.Physics.AddForce(_direction * stepSpeed);
                     _curTime += 1 / _totalTime;
                 }
                 else
@@ -197,7 +195,6 @@ namespace Aether
             _totalTime = 0;
             _easeInEaseOut = 0;
             _curTime = 0;
-            _totalTime = 0;
             _changeMovement = false;
         }
     }
